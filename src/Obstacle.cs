@@ -1,0 +1,33 @@
+using UnityEngine;
+
+/// <summary>
+/// Obstacles sort by ID, so ID sets the order the course is run in; equal IDs leave the order
+/// between them unspecified.
+/// </summary>
+public class Obstacle : MonoBehaviour, System.IComparable
+{
+	public int ID;	
+	
+	// Use this for initialization
+	void Awake ()
+	{
+	
+	}
+	
+	void Start()
+	{
+	}
+	
+    public int CompareTo(object obj)
+    {
+        // Throws if obj is not an Obstacle; a null obj fails at e.ID.
+        Obstacle e = (Obstacle)obj;
+        return ID.CompareTo(e.ID);        
+    }
+		
+	// Update is called once per frame
+	void Update ()
+	{	
+	}	
+
+}
