@@ -224,7 +224,7 @@ public class AnimationController : MonoBehaviour {
 			{	 
 				// During the cake animation no stable idle is started here, so the reward clips
 				// started elsewhere are not overridden.
-				if(InterfaceController.Instance.State != InterfaceController.States.ANIMATION_CAKE)
+				if(InterfaceController.Instance.State != InterfaceController.RewardPage)
 				{
 					Debug.Log("QUIQUIQUIU" + Horse.animation.IsPlaying("rewardHappyLoop"));
 					Girl.animation.Play("stableIdle");

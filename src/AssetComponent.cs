@@ -657,6 +657,13 @@ public class AssetComponent : MonoBehaviour
 
 	public void SetDirt( int level )
 	{
+		_dirtLevel = level;
+		// Level 0 hides the dirt. Dark coats take the last three textures when the list holds six.
+		horseRenderer.enabled = level > 0;
+		if ( level > 0 )
+		{
+			horseRenderer.material.mainTexture = dirtList[ ( _isHorseDark && dirtList.Length == 6 ) ? level + 2 : level - 1 ];
+		}
 	}
 
 	public void SetVisibilityByName( string name, bool flag )

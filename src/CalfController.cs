@@ -83,7 +83,7 @@ public class CalfController : MonoBehaviour{
 			gGame.GetGameplay().BarrelHit();
 		}
 		if(other.collider.name.Contains("Player"))
-            GameInterface.Instance.AchievementChange(GameInterface.Achievement.Awesome12, GameInterface.Achievement.state.failed);
+            GameInterface.Instance.AchievementChange(9, GameInterface.Achievement.state.failed);
     }
 
 

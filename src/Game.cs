@@ -51,7 +51,7 @@ public class Game: MonoBehaviour{
 				GameObject.Find("ShowObjects").SetActiveRecursively(false);
 				obstaclesManager = GameObject.Find("Obstacles").GetComponent<ObstaclesManager>();
 				obstaclesManager.SetupObstacles(difficulty);
-				InterfaceController.Instance.State = InterfaceController.BarrelPresentation;
+				InterfaceController.Instance.State = InterfaceController.BarrelPage;
 				
 				
 				
@@ -88,7 +88,7 @@ public class Game: MonoBehaviour{
 					
 				
 				
-				InterfaceController.Instance.State = InterfaceController.CalfPresentation;
+				InterfaceController.Instance.State = InterfaceController.CalfPage;
 				
 				HorseEventingSounds.Instance.ChangeMusic(2);
 				RewardParameters.Instance.GameplayType = 2;
@@ -101,7 +101,7 @@ public class Game: MonoBehaviour{
 				obstaclesManager.SetupObstacles(difficulty);
 				arrowsManager = GameObject.Find("Obstacles").GetComponent<ArrowsManager>();
 				
-				InterfaceController.Instance.State = InterfaceController.ShowPresentation;
+				InterfaceController.Instance.State = InterfaceController.ShowPage;
 				
 				HorseEventingSounds.Instance.ChangeMusic(3);
 				RewardParameters.Instance.GameplayType = 3;
@@ -116,12 +116,12 @@ public class Game: MonoBehaviour{
 		// which menu state to show.
 		if(gameplayType < 0) {
 			switch(GameInterface.Instance.ExitCode) {
-				case ExitCodes.MAINMENU:
-					InterfaceController.Instance.State = InterfaceController.Main;
+				case 0:
+					InterfaceController.Instance.State = InterfaceController.MainPage;
 					break;
 				
-				case ExitCodes.TUTORIAL:
-					InterfaceController.Instance.State = InterfaceController.FadeToTutorial;
+				case 1:
+					InterfaceController.Instance.State = InterfaceController.RewardPage;
 					break;
 			}
 		}
@@ -201,5 +201,6 @@ public class Game: MonoBehaviour{
 	
 	 
 	void Update () {
+		HandleCheats();
 	}
 }

@@ -1249,9 +1249,9 @@ public class GameInterface : UnityEngine.MonoBehaviour
 
 		// The sad or idle animation is chosen only in these interface states, and only after mood
 		// has been recomputed.
-		if (InterfaceController.Instance.State == InterfaceController.GameState.Grooming
-		    || InterfaceController.Instance.State == InterfaceController.GameState.MainMenu
-		    || InterfaceController.Instance.State == InterfaceController.GameState.Finishing)
+		if (InterfaceController.Instance.State == InterfaceController.CarePage
+		    || InterfaceController.Instance.State == InterfaceController.MainPage
+		    || InterfaceController.Instance.State == InterfaceController.DressPage)
 		{
 			if (MoodLevel < SadAnimationThreshold)
 			{

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using DALTETEC.Core;
 using DALTETEC.UI;
-using DALTETEC.Packaging;
 
 /// <summary>
 /// Drives one event: times it, counts mistakes, and after the end waits 5.5 seconds before loading
@@ -188,7 +187,7 @@ public class Gameplay : MonoBehaviour
 		
         RewardParameters.Instance.Mistakes = barrelsHit;
 		
-		if(gGame.GetGameplayType() == Game.GameplayTypes.jump)
+		if(gGame.GetGameplayType() == Game.GameplayTypes.barrel)
         {
             // Hits beyond the third change no achievement. Jump uses achievements 0-2 and other
             // types use 6-8.
@@ -260,7 +259,7 @@ public class Gameplay : MonoBehaviour
             GameInterface.Instance.ExitCode = 1;
             GameInterface.Instance.OnLoadNewLevel();
 
-            InterfaceController.Instance.State = InterfaceController.States.LevelSelect;
+            InterfaceController.Instance.State = InterfaceController.LoadingPage;
 
             Application.LoadLevelAsync("stable");
         }

@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using DALTETEC.Core;
-using DALTETEC.Platform;
-using DALTETEC.Devices;
 
 /// <summary>
 /// Scene singleton owning one AudioSource per sound category, added at Awake, so separate

@@ -2,9 +2,6 @@ using UnityEngine;
 using DALTETEC.UI;
 using DALTETEC.Core;
 using DALTETEC.Math;
-using DALTETEC.Packaging;
-using DALTETEC.Platform;
-using DALTETEC.Devices;
 
 /// <summary>
 /// Page callbacks for the barrel, calf and show events. Each Enter builds the HUD and each Exit

@@ -434,6 +434,8 @@ public class InterfaceController : DALTETEC.UI.UIController
 			btnSettings.onRelease = _stableStates.onSettingsRelease;
 			btnAwards = UIHelper.Instance.CreateButton ("btn_awards", 0.07f, dyy, string.Empty);
 			btnAwards.onRelease = _stableStates.onAchievementsRelease;
+			string horseSprite = isGirlShown ? "horseJockey_on" : "horseJockey_off";
+			btnHorse = CreateButton ("Offgame_atlas", horseSprite, horseSprite, 0.788f, 0.87f, onHorseRelease);
 		}
 		// The back button exists only on menu pages that are neither the start page nor in-game.
 		if (!isStartpage && !isIngame)
@@ -962,7 +964,7 @@ public class InterfaceController : DALTETEC.UI.UIController
 			switch(GameInterface.Instance.GameplayType) {
 			case 0: current_movements = "{barrel_racing_short} -"; 
 				request_bronze = "{finish_the_race}";
-				// barrel_times and calf_times hold milliseconds, indexed by difficulty and then by
+				// barrel_times and calf_times hold seconds, indexed by difficulty and then by
 				// medal (0 is silver, 1 is gold). show_times is printed as a plain number of
 				// movements.
 				request_silver = DALTETEC.Core.StringUtils.MillisecondsToTime(GameInterface.Instance.barrel_times[GameInterface.Instance.Difficulty][0],false);

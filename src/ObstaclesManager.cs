@@ -22,7 +22,7 @@ public class ObstaclesManager : MonoBehaviour {
 	private Material		ConeMat;
 	
 	// Store the camera following the character
-	private ThirdPersonCamera thirdPersonCamera;
+	private ThirdPersonCameraNew thirdPersonCamera;
 	
 	private List<Obstacle> lObstacles = new List<Obstacle>();
 	
@@ -64,7 +64,7 @@ public class ObstaclesManager : MonoBehaviour {
 		
 		GameObject g = GameObject.FindWithTag("MainCamera");
 		
-		this.thirdPersonCamera 					= g.GetComponent<ThirdPersonCamera>();
+		this.thirdPersonCamera 					= g.GetComponent<ThirdPersonCameraNew>();
 		
 		print ("START OM");
 		
@@ -318,7 +318,7 @@ public class ObstaclesManager : MonoBehaviour {
 			
 			bool playApplause=false;
 			
-			if(gGame.GetGameplayType() == Game.GameplayTypes.race)
+			if(gGame.GetGameplayType() == Game.GameplayTypes.barrel)
 			{
 				// The applauses happen after the obstacle	
 				playApplause = (this.currentObstacleId - 1) == this.applauseList[this.applauseIdx];

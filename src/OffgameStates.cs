@@ -1309,7 +1309,7 @@ public class OffgameStates
 			// for the glow rect below.
 			float fYTrophy = startAchievementX+(nTrophy-1)*achievementsWidth;
 			
-			if (fMouseY > startAchievementY+achievementsWidth)
+			if (fMouseY > startAchievementY+achievementsHeight)
 			{
 				nTrophy += 4;
 				fXTrophy = achievementsHeight;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using DALTETEC.UI;
 using DALTETEC.UI.spill;
 using DALTETEC.Core;
-using DALTETEC.Script;
-using DALTETEC.Timing;
 
 
 public class StableStates
@@ -633,7 +631,7 @@ public class StableStates
         bool mouseOverGame = (Input.mousePosition.x > 0 && Input.mousePosition.x < Screen.width && Input.mousePosition.y > 0 && Input.mousePosition.y < Screen.height);
         bool mouseOverPlayer = (_mPos.x > 200 && _mPos.x < 400);
 
-        if (InterfaceController.Instance.State != InterfaceController.INTERFACE_STATES.Main){
+        if (InterfaceController.Instance.State != InterfaceController.MainPage){
             mouseOverPlayer = (_mPos.x > 10 && _mPos.x < 300);
         }
 
@@ -1342,7 +1340,7 @@ public class StableStates
                     // rider hair and horse mane and "dresscolor_" otherwise, so the matching
                     // swatch gets the selection frame.
                     selectedColor = GameInterface.Dresses.ComputeColorString(equippedDress.color);
-                    if (equippedDress.type == GameInterface.Dresses.TYPE_HUMAN)
+                    if (equippedDress.type == GameInterface.Dresses.GIRL)
                     {
                         if (equippedDress.subType == GameInterface.Dresses.HAIR)
                         {
@@ -1616,7 +1614,7 @@ public class StableStates
 
     public void OnItemClick(string itemId)
     {
-        if (InterfaceController.Instance.State != InterfaceController.INTERFACE_STATES.Dress)
+        if (InterfaceController.Instance.State != InterfaceController.DressPage)
         {
             return;
         }
@@ -1653,10 +1651,10 @@ public class StableStates
 
             switch (d.type)
             {
-                case GameInterface.Dresses.TYPE_HUMAN:
+                case GameInterface.Dresses.GIRL:
                     partBone = "girl";
                     break;
-                case GameInterface.Dresses.TYPE_HORSE:
+                case GameInterface.Dresses.HORSE:
 
                     partBone = "horse";
 
@@ -2199,10 +2197,10 @@ public class StableStates
                 string partModel = GetIdFromItemName(dresses.name);
                 switch (dresses.type)
                 {
-                    case GameInterface.Dresses.TYPE_HUMAN:
+                    case GameInterface.Dresses.GIRL:
                         partBone = "girl";
                         break;
-                    case GameInterface.Dresses.TYPE_HORSE:
+                    case GameInterface.Dresses.HORSE:
                         partBone = "horse";
                         if (dresses.subType == GameInterface.Dresses.HORSESADDLE)
                         {
@@ -2242,10 +2240,10 @@ public class StableStates
 
             switch (dresses.type)
             {
-                case GameInterface.Dresses.TYPE_HUMAN:
+                case GameInterface.Dresses.GIRL:
                     partBone = "girl";
                     break;
-                case GameInterface.Dresses.TYPE_HORSE:
+                case GameInterface.Dresses.HORSE:
                     partBone = "horse";
 
                     if (dresses.subType == GameInterface.Dresses.HORSESADDLE)
@@ -2377,19 +2375,19 @@ public class StableStates
     protected void onDressRelease()
     {
         Debug.Log("onDressRelease");
-        InterfaceController.Instance.State = InterfaceController.INTERFACE_STATES.Dress;
+        InterfaceController.Instance.State = InterfaceController.DressPage;
         HorseEventingSounds.Instance.PlayClickSound();
     }
     protected void onCareRelease()
     {
         Debug.Log("onCareRelease");
-        InterfaceController.Instance.State = InterfaceController.INTERFACE_STATES.Care;
+        InterfaceController.Instance.State = InterfaceController.CarePage;
         HorseEventingSounds.Instance.PlayClickSound();
     }
     protected void onFeedRelease()
     {
         Debug.Log("onFeedRelease");
-        InterfaceController.Instance.State = InterfaceController.INTERFACE_STATES.Feed;
+        InterfaceController.Instance.State = InterfaceController.FeedPage;
         HorseEventingSounds.Instance.PlayClickSound();
     }
 
@@ -2416,7 +2414,7 @@ public class StableStates
     protected void onShopRelease()
     {
         Debug.Log("onShopRelease");
-        InterfaceController.Instance.State = InterfaceController.INTERFACE_STATES.Shop;
+        InterfaceController.Instance.State = InterfaceController.ShopPage;
         HorseEventingSounds.Instance.PlayClickSound();
     }
     protected void onEventsRelease()
@@ -2426,19 +2424,19 @@ public class StableStates
         if (GameInterface.Instance.TutorialStep == 4) {
             GameInterface.Instance.NextTutorialStep();
         }
-        InterfaceController.Instance.State = InterfaceController.INTERFACE_STATES.Events;
+        InterfaceController.Instance.State = InterfaceController.EventPage;
         HorseEventingSounds.Instance.PlayClickSound();
     }
     public void onAchievementsRelease()
     {
         Debug.Log("onAchievementsRelease");
-        InterfaceController.Instance.State = InterfaceController.INTERFACE_STATES.Achievements;
+        InterfaceController.Instance.State = InterfaceController.AchievementsPage;
         HorseEventingSounds.Instance.PlayClickSound();
     }
     public void onSettingsRelease()
     {
         Debug.Log("onSettingsRelease");
-        InterfaceController.Instance.State = InterfaceController.INTERFACE_STATES.Settings;
+        InterfaceController.Instance.State = InterfaceController.SettingsPage;
         HorseEventingSounds.Instance.PlayClickSound();
     }
 
@@ -2851,7 +2849,7 @@ public class StableStates
             // across and 22% up, or 26% on the feed page.
             Vector3 vctr = new Vector3(Screen.width * 0.8f, Screen.height * 0.22f, 0) - lastMousePoint;
 
-            if (InterfaceController.Instance.State == InterfaceController.INTERFACE_STATES.Feed) {
+            if (InterfaceController.Instance.State == InterfaceController.FeedPage) {
                 vctr = new Vector3(Screen.width * 0.8f, Screen.height * 0.26f, 0) - lastMousePoint;
             }
 
@@ -2868,7 +2866,7 @@ public class StableStates
             // On the feed page the item waits 0.3 s and then moves for 0.7 s. Elsewhere it moves
             // from the start, so t reaches 1 at 0.7 s and the item keeps going along the same line
             // until 1.0 s.
-            if (InterfaceController.Instance.State == InterfaceController.INTERFACE_STATES.Feed) {
+            if (InterfaceController.Instance.State == InterfaceController.FeedPage) {
                 if (tm < initialTimer) {
                     t = 0f;
                 } else {
@@ -2905,7 +2903,7 @@ public class StableStates
 
                 // The feed page fades over the full 1.0 s. Elsewhere the fade follows t, so the
                 // item is invisible from 0.7 s on.
-                if (InterfaceController.Instance.State == InterfaceController.INTERFACE_STATES.Feed) {
+                if (InterfaceController.Instance.State == InterfaceController.FeedPage) {
                     c.a = 1 - alphaRelative;
                 } else {c.a = 1 - t;}
 

@@ -74,7 +74,7 @@ public class WeatherManager : MonoBehaviour
             }
 
             // Hide rain if back-ground picked is incompatible with rain effect
-            GameInterface.Dresses  back = GameInterface.Instance.GetEquippedDressByType (GameInterface.Dresses.BACKDROP);
+            GameInterface.Dresses  back = GameInterface.Instance.GetEquippedDressByType (GameInterface.Dresses.BACKGROUND, -1);
 
             if (rainPlane != null)
             {
