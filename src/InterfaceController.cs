@@ -625,6 +625,9 @@ public class InterfaceController : DALTETEC.UI.UIController
 			// An empty name falls back to the localized default name before it is saved.
 			if (statsTitle.Text == string.Empty) {
 				GameInterface.Instance.HorseName = SpilGames.Instance.getString("horse_name");
+				// The saved name goes first, else LoadHorseName brings it back over the default.
+				PlayerPrefs.DeleteKey("HorseName");
+				PlayerPrefs.DeleteKey("HorseNameChanged");
 				GameInterface.Instance.LoadHorseName();
 				NotityHorseNameChanged ();
 			}

@@ -21,7 +21,7 @@ public class iTween : MonoBehaviour {
 	System.Action<object> onUpdate;
 	System.Action<object> onComplete;
 	float elapsed;
-	bool started;
+	bool begun;
 	bool stopped;
 
 	/// <summary>
@@ -96,8 +96,8 @@ public class iTween : MonoBehaviour {
 		if (elapsed < delay) {
 			return;
 		}
-		if (!started) {
-			started = true;
+		if (!begun) {
+			begun = true;
 			if (onStart != null) {
 				onStart(from);
 			}
