@@ -151,17 +151,18 @@ public static class Levels
 	static readonly Dictionary<long, byte[]> pngCache = new Dictionary<long, byte[]>();
 
 	/// <summary>
-	/// A solid white greyscale PNG of that size: placeholder art for an image the game cuts
-	/// regions from. Made once per size.
+	/// A blank, fully transparent PNG of that size: placeholder art for an image the game cuts
+	/// regions from (a colour the game lays under the art shows through). Made once per size.
 	/// </summary>
 	public static TextAsset BlankPng(string name, int width, int height)
 	{
 		byte[] png;
 		long key = ((long)width << 32) | (uint)height;
 		if (!pngCache.TryGetValue(key, out png)) {
-			byte[] rows = new byte[(width + 1) * height];
+			// Each row: filter byte 0, then white with alpha 0 for each pixel.
+			byte[] rows = new byte[(2 * width + 1) * height];
 			for (int i = 0; i < rows.Length; i++)
-				rows[i] = (i % (width + 1) == 0) ? (byte)0 : (byte)255;
+				rows[i] = (i % (2 * width + 1) % 2 == 1) ? (byte)255 : (byte)0;
 			MemoryStream packed = new MemoryStream();
 			using (ZLibStream zlib = new ZLibStream(packed, CompressionLevel.Fastest, true))
 				zlib.Write(rows, 0, rows.Length);
@@ -170,7 +171,7 @@ public static class Levels
 			MemoryStream header = new MemoryStream();
 			BigEndian(header, width);
 			BigEndian(header, height);
-			header.Write(new byte[] { 8, 0, 0, 0, 0 }, 0, 5); // 8 bits, greyscale
+			header.Write(new byte[] { 8, 4, 0, 0, 0 }, 0, 5); // 8 bits, grey and alpha
 			Chunk(file, "IHDR", header.ToArray());
 			Chunk(file, "IDAT", packed.ToArray());
 			Chunk(file, "IEND", new byte[0]);

@@ -179,8 +179,16 @@ public static class StableLevel
 		attachable.name = name;
 		attachable.bone = bone;
 		attachable.attachableObjects = Levels.Node(name, templates);
-		foreach (string piece in pieces)
-			Levels.Renderer(Levels.Node(piece, attachable.attachableObjects, new Vector3(0f, 0.1f, 0f)), 8, 8);
+		foreach (string piece in pieces) {
+			Renderer renderer = Levels.Renderer(Levels.Node(piece, attachable.attachableObjects, new Vector3(0f, 0.1f, 0f)), 8, 8);
+			// Transparent blank art, as the source images: the colour laid under a piece (rider hair) shows.
+			Texture2D art = (Texture2D)renderer.sharedMaterial.mainTexture;
+			Color[] pixels = art.GetPixels();
+			for (int i = 0; i < pixels.Length; i++)
+				pixels[i].a = 0f;
+			art.SetPixels(pixels);
+			art.Apply();
+		}
 		return attachable;
 	}
 
