@@ -8,7 +8,7 @@ using UnityEngine;
 /// The rider starts at the origin. Barrel race: the cones lie ahead along +z and the barrels to
 /// jump stand on the same line between them; holding forward passes every cone. Calf cutting: the
 /// rider is put at (-38, 0, -25) facing the calf, which stands at (-31, 0, -25) facing +x (on
-/// medium Game.Awake moves it to (-31, 0, -22)), with the cones along that line ahead of it and
+/// medium Game.Awake moves it to (-31, 0, -22)), with the cones along its line ahead of it and
 /// barrels beside it. Showmanship: the horse walks by itself round a ring of twelve cones that
 /// passes through the origin.
 /// </remarks>
@@ -41,6 +41,11 @@ public static class BarrelLevel
 		GameObject rider = Levels.Node("PlayerRider", null);
 		rider.tag = "Player";
 		rider.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
+		// The calf touching the rider enters this trigger (CalfController: mission 9 fails).
+		SphereCollider touch = rider.AddComponent<SphereCollider>();
+		touch.center = new Vector3(0f, 1f, 0f);
+		touch.radius = 1f;
+		touch.isTrigger = true;
 		SkinnedMeshRenderer girlBody, horseBody;
 		Riders.Build(rider, out girlBody, out horseBody);
 		GameObject shadow = Levels.Node("shadow", rider);
@@ -88,8 +93,10 @@ public static class BarrelLevel
 	}
 
 	/// <summary>
-	/// Calf cutting: easy 4 cones, medium 6, hard 8, every 12 units along the calf's line, and
-	/// barrels beside it that a calf pushed off the line knocks over.
+	/// Calf cutting: easy 4 cones, medium 6, hard 8 along the calf's line, and barrels beside it
+	/// that a calf pushed off the line knocks over. Easy and hard: every 12 units along +x. Medium
+	/// (the calf at (-31, 0, -22), the rider facing (17, 0, 3)): every 6 units the way the rider
+	/// faces, so a push from behind within 7.5 units of the next cone sends the calf straight to it.
 	/// </summary>
 	static void CalfObjects()
 	{
@@ -97,11 +104,16 @@ public static class BarrelLevel
 		string[] tracks = { "easyTrack", "mediumTrack", "hardTrack" };
 		for (int t = 0; t < tracks.Length; t++) {
 			GameObject track = Levels.Node(tracks[t], obstacles);
+			bool medium = t == 1;
+			Vector3 start = new Vector3(-31f, 0f, medium ? -22f : -25f);
+			Vector3 along = medium ? new Vector3(17f, 0f, 3f).normalized : Vector3.right;
+			Vector3 side = new Vector3(-along.z, 0f, along.x);
+			float step = medium ? 6f : 12f, beside = medium ? 4f : 7f;
 			int cones = 4 + 2 * t;
 			for (int i = 0; i < cones; i++)
-				Cone(track, i, new Vector3(-19f + i * 12f, 0f, -25f));
+				Cone(track, i, start + along * (step * (i + 1)));
 			for (int i = 0; i < cones - 1; i++)
-				Barrel(track, i, new Vector3(-13f + i * 12f, 0f, i % 2 == 0 ? -32f : -18f));
+				Barrel(track, i, start + along * (step * (i + 1.5f)) + side * (i % 2 == 0 ? -beside : beside));
 		}
 
 		GameObject calf = Levels.Node("Calf", obstacles.transform.parent.gameObject, new Vector3(-31f, 0f, -25f));

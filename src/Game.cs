@@ -201,6 +201,8 @@ public class Game: MonoBehaviour{
 	
 	 
 	void Update () {
-		HandleCheats();
+		// The stable's "Game" (type -1) has no event camera for keys 5 and 6.
+		if(gameplayType >= 0)
+			HandleCheats();
 	}
 }
