@@ -26,15 +26,14 @@ public class SpilGames {
 	Dictionary<string, string> strings;
 
 	/// <summary>
-	/// Loads the texts if not done yet and sends OnLanguageChanged(English) to each listener that
-	/// still exists.
+	/// Loads the texts if not done yet, forgets the listeners destroyed since, and sends
+	/// OnLanguageChanged(English) to the others.
 	/// </summary>
 	public void initialize() {
 		LoadStrings();
+		listeners.RemoveAll(listener => listener == null);
 		foreach (GameObject listener in listeners.ToArray()) {
-			if (listener != null) {
-				listener.SendMessage("OnLanguageChanged", spill.localisation.Language.English);
-			}
+			listener.SendMessage("OnLanguageChanged", spill.localisation.Language.English);
 		}
 	}
 
