@@ -141,8 +141,6 @@ namespace UnityEngine {
 			}
 		}
 
-		/// <summary>Unsmoothed: the same as GetAxisRaw.</summary>
-		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 
 		static void CheckButton(string buttonName) {
 			if (buttonName != "Jump")
@@ -157,10 +155,6 @@ namespace UnityEngine {
 		public static bool GetButtonDown(string buttonName) {
 			CheckButton(buttonName);
 			return GetButton(buttonName) && !WasHeld("space") && !WasHeld("x");
-		}
-		public static bool GetButtonUp(string buttonName) {
-			CheckButton(buttonName);
-			return !GetButton(buttonName) && (WasHeld("space") || WasHeld("x"));
 		}
 
 		static bool WasHeld(string key) { return (held.Contains(key) && !pressed.Contains(key)) || released.Contains(key); }
@@ -192,7 +186,6 @@ namespace UnityEngine {
 		/// <summary>GUI pixels from the top-left.</summary>
 		public Vector2 mousePosition { get; set; }
 		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
-		public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp; } }
 
 		/// <summary>Marks the event used, so later controls ignore it.</summary>
 		public void Use() { type = EventType.Used; }

@@ -144,13 +144,9 @@ namespace UnityEngine {
 		public float height { get; set; } = 2f;
 
 		bool grounded;
-		Vector3 lastVelocity;
 		float fallSpeed;
 		[NonSerialized] HashSet<Collider> inside = new HashSet<Collider>();
 		[NonSerialized] List<Collider> overlapping = new List<Collider>();
-
-		public bool isGrounded { get { return grounded; } }
-		public Vector3 velocity { get { return lastVelocity; } }
 
 		internal override Geometry.Shape WorldShape() { return ShapeAt(transform.position); }
 
@@ -230,7 +226,6 @@ namespace UnityEngine {
 			}
 			grounded = (flags & CollisionFlags.Below) != 0 || bottom <= 1e-3f;
 			transform.position = pos;
-			lastVelocity = Time.deltaTime > 0f ? (pos - start) / Time.deltaTime : Vector3.zero;
 			if (hits != null)
 				foreach (ControllerColliderHit hit in hits)
 					if (!owner.destroyed)

@@ -93,12 +93,6 @@ namespace UnityEngine {
 			return pixels[y * w + x];
 		}
 
-		/// <summary>Ignored outside the texture.</summary>
-		public void SetPixel(int x, int y, Color color) {
-			if (x >= 0 && y >= 0 && x < w && y < h)
-				pixels[y * w + x] = color;
-		}
-
 		/// <summary>Uploads to the GPU in Unity; nothing to do here.</summary>
 		public void Apply(bool updateMipmaps = true) { }
 
@@ -215,7 +209,6 @@ namespace UnityEngine {
 		/// <summary>Unity 3.5's name of fieldOfView.</summary>
 		public float fov { get { return fieldOfView; } set { fieldOfView = value; } }
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		/// <summary>The first enabled camera of an active object tagged "MainCamera", null when none.</summary>
@@ -250,7 +243,6 @@ namespace UnityEngine {
 	/// <summary>A light; state only.</summary>
 	public class Light : Behaviour {
 		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
 	}
 
 	/// <summary>A particle system; state only.</summary>
