@@ -9,25 +9,12 @@ namespace DALTETEC.UI
 	/// </summary>
 	public class OverlaysBatch
 	{
-		string name;
-		int layer;
 		Texture texture;
 		/// <summary>Sprite name to texel rect (from the top-left of the texture); null for a plain texture.</summary>
 		internal Dictionary<string, Rect> sprites;
 
-		internal OverlaysBatch(string name, int layer, Texture texture) {
-			this.name = name;
-			this.layer = layer;
+		internal OverlaysBatch(Texture texture) {
 			this.texture = texture;
-		}
-
-		public string Name {
-			get { return name; }
-		}
-
-		/// <summary>The number RegisterBatch was given (1 for every caller); kept, not used.</summary>
-		public int Layer {
-			get { return layer; }
 		}
 
 		public Texture Texture {

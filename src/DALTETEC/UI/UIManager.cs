@@ -44,9 +44,9 @@ public class UIManager : MonoBehaviour {
 		get { return buttons; }
 	}
 
-	/// <summary>Makes a batch of a texture under name (replacing one of the same name).</summary>
+	/// <summary>Makes a batch of a texture under name (replacing one of the same name). The int (1 at every call) is not used.</summary>
 	public OverlaysBatch RegisterBatch(string name, int layer, Texture texture) {
-		OverlaysBatch batch = new OverlaysBatch(name, layer, texture);
+		OverlaysBatch batch = new OverlaysBatch(texture);
 		batches[name] = batch;
 		return batch;
 	}
@@ -260,7 +260,7 @@ public class UIManager : MonoBehaviour {
 		}
 		Texture2D texture = new Texture2D(width, height);
 		texture.name = atlas;
-		OverlaysBatch batch = new OverlaysBatch(atlas, 0, texture);
+		OverlaysBatch batch = new OverlaysBatch(texture);
 		batch.sprites = sprites;
 		return batch;
 	}
