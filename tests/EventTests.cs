@@ -33,6 +33,8 @@ public class EventTests
 
 	static Gameplay Race { get { return GameObject.Find("Game").GetComponent<Gameplay>(); } }
 
+	static Transform Horse { get { return GameObject.Find("Game").GetComponent<Game>().GetPlayer().transform; } }
+
 	/// <summary>The HUD's cone counter shows this number.</summary>
 	static bool Counter(Session game, int cones)
 	{
@@ -132,9 +134,11 @@ public class EventTests
 			game.Run("click 0.5 0.94", "key up 2", Pause);
 			Assert.True(game.Shows("Game paused"));
 			float time = Clock.TotalTime, raced = Race.gameplayTime;
+			Vector3 horse = Horse.position;
 			game.Run("wait 2");
 			Assert.Equal(time, Clock.TotalTime);
 			Assert.Equal(raced, Race.gameplayTime);
+			Assert.Equal(horse, Horse.position);
 			game.Run("click 0.488 0.66", "wait 1");
 			Assert.False(game.Shows("Game paused"));
 			Assert.True(Race.gameplayTime > raced);

@@ -34,16 +34,20 @@ namespace UnityEngine {
 		public bool isDone { get; internal set; }
 	}
 
-	/// <summary>Game time, stepped by StandInPlayer.FrameTime each frame; real time steps the same way.</summary>
+	/// <summary>
+	/// Time, stepped by StandInPlayer.FrameTime each frame: real time by the step, game time (time,
+	/// deltaTime) by the step times timeScale, as it stood when the frame began.
+	/// </summary>
 	public static class Time {
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
+		public static float timeScale { get; set; } = 1f;
 
 		internal static void Advance(float step) {
-			deltaTime = step;
-			time += step;
+			deltaTime = step * timeScale;
+			time += deltaTime;
 			realtimeSinceStartup += step;
 			frameCount++;
 		}
@@ -53,6 +57,7 @@ namespace UnityEngine {
 			deltaTime = 0f;
 			realtimeSinceStartup = 0f;
 			frameCount = 0;
+			timeScale = 1f;
 		}
 	}
 

@@ -2,8 +2,10 @@ using UnityEngine;
 using DALTETEC.Core;
 
 /// <summary>
-/// Holds the game clock. MasterSource is advanced each Update by Time.deltaTime times its
-/// TimeMultiplier unless it is paused. Sits on the persistent object of the first level.
+/// Holds the game clock. MasterSource is advanced each Update by the real frame time times its
+/// TimeMultiplier unless it is paused, and the engine's time scale follows it (0 while paused),
+/// so that movement and animations keep the game clock's pace. Sits on the persistent object of
+/// the first level.
 /// </summary>
 public class TimeManager : MonoBehaviour {
 	static TimeManager instance;
@@ -22,6 +24,7 @@ public class TimeManager : MonoBehaviour {
 	}
 
 	readonly TimeSource masterSource = new TimeSource();
+	float lastRealTime;
 
 	/// <summary>The scaled, pausable game clock.</summary>
 	public TimeSource MasterSource {
@@ -29,6 +32,9 @@ public class TimeManager : MonoBehaviour {
 	}
 
 	void Update() {
-		masterSource.Update(Time.deltaTime);
+		float now = Time.realtimeSinceStartup;
+		masterSource.Update(now - lastRealTime);
+		lastRealTime = now;
+		Time.timeScale = masterSource.IsPaused ? 0f : masterSource.TimeMultiplier;
 	}
 }

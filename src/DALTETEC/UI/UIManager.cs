@@ -33,8 +33,9 @@ public class UIManager : MonoBehaviour {
 	OverlaysLayer layer;
 	Button hovered;
 	Button pressed;
+	float lastRealTime;
 
-	/// <summary>The UI clock: advanced by Time.deltaTime every Update, never paused.</summary>
+	/// <summary>The UI clock: advanced by the real frame time every Update, never paused.</summary>
 	public TimeSource TimeSource {
 		get { return timeSource; }
 	}
@@ -160,7 +161,9 @@ public class UIManager : MonoBehaviour {
 	}
 
 	void Update() {
-		timeSource.Update(Time.deltaTime);
+		float now = Time.realtimeSinceStartup;
+		timeSource.Update(now - lastRealTime);
+		lastRealTime = now;
 		RouteMouse();
 		if (controller != null) {
 			controller.Update(timeSource.TotalTime);
