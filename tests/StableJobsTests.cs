@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -107,7 +108,11 @@ public class StableJobsTests
 	public void NoClosesTheDeletePopupAndKeepsTheProgress()
 	{
 		using (Session game = Stable("Money", 500)) {
-			game.Run(Settings, "wait 0.2", "click 0.5 0.7", "wait 0.2", "click 0.61 0.64", "wait 0.2");
+			game.Run(Settings, "wait 0.2", "click 0.5 0.7", "wait 0.2");
+			// The popup draws over the Options panel, which was made after it.
+			List<string> screen = game.Screen();
+			Assert.True(screen.FindIndex(l => l.Contains("Are you sure?")) > screen.FindIndex(l => l.EndsWith("h_bgrightcap")));
+			game.Run("click 0.61 0.64", "wait 0.2");
 			Assert.False(game.Shows("Are you sure?"));
 			Assert.NotNull(game.Button("Delete progress"));
 			Assert.Equal(500, GameInterface.Instance.Money);

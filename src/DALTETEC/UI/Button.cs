@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using DALTETEC.UI.spill;
 
@@ -151,6 +152,18 @@ namespace DALTETEC.UI
 		/// <summary>Creation order of the normal look; breaks Depth ties when hit-testing.</summary>
 		internal long Order {
 			get { return looks[(int)StateType.Normal].order; }
+		}
+
+		/// <summary>Adds the looks and the caption to elements, each once.</summary>
+		internal void AddElementsTo(List<UIElement> elements) {
+			foreach (UIElement look in looks) {
+				if (look != null && !elements.Contains(look)) {
+					elements.Add(look);
+				}
+			}
+			if (caption != null) {
+				elements.Add(caption);
+			}
 		}
 
 		/// <summary>Takes the mouse: valid, visible and not disabled.</summary>

@@ -4,7 +4,8 @@ namespace DALTETEC.UI
 {
 	/// <summary>
 	/// A named set of overlays, texts and buttons made by PopupsHolder.CreatePopup. They show only
-	/// while the popup is in its holder's stack; otherwise they are hidden and the buttons inactive.
+	/// while the popup is in its holder's stack, above the elements of their depth made before they
+	/// were shown; otherwise they are hidden and the buttons inactive.
 	/// </summary>
 	public class Popup
 	{
@@ -63,8 +64,16 @@ namespace DALTETEC.UI
 			element.Visibility = shown;
 		}
 
-		/// <summary>Shows everything, then applies the items (unknown names are skipped).</summary>
+		/// <summary>
+		/// Brings everything to the front of its depth and shows it, then applies the items
+		/// (unknown names are skipped).
+		/// </summary>
 		internal void Show(Dictionary<string, ItemDesc> items) {
+			List<UIElement> all = new List<UIElement>(elements);
+			foreach (Button button in buttons) {
+				button.AddElementsTo(all);
+			}
+			UIElement.MoveToFront(all);
 			shown = true;
 			foreach (UIElement element in elements) {
 				element.Visibility = true;

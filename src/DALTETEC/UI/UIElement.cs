@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using DALTETEC.Math;
 
@@ -37,6 +38,27 @@ namespace DALTETEC.UI
 			order = nextOrder++;
 			layer = OverlaysLayer.Current;
 			layer.Add(this);
+		}
+
+		/// <summary>
+		/// Gives the elements orders after every element made so far, keeping their order among
+		/// themselves, so they draw (and their buttons take the mouse) above the others of their depth.
+		/// </summary>
+		internal static void MoveToFront(List<UIElement> elements) {
+			if (elements.Count == 0) {
+				return;
+			}
+			long first = long.MaxValue, last = long.MinValue;
+			foreach (UIElement element in elements) {
+				first = System.Math.Min(first, element.order);
+				last = System.Math.Max(last, element.order);
+			}
+			long shift = nextOrder - first;
+			foreach (UIElement element in elements) {
+				element.order += shift;
+				element.layer.OrderChanged();
+			}
+			nextOrder = last + shift + 1;
 		}
 
 		/// <summary>The rect in pixels where the element is laid out (before transform and offsets).</summary>
