@@ -850,9 +850,9 @@ public class AssetComponent : MonoBehaviour
 		if (!_textureDests.TryGetValue(name, out dupTexture))
 		{	
 			dupTexture = new Texture2D(newTexture.width, newTexture.height, newTexture.format, true);
-			m.mainTexture = dupTexture;
 			_textureDests.Add(name, dupTexture);
 		}
+		m.mainTexture = dupTexture;
 		
 		if (setPixels)
 		{
@@ -873,6 +873,7 @@ public class AssetComponent : MonoBehaviour
 		Transform a = IsPlacedAsset( attachName, itemName );
 		if ( null != a ) {
 			attachedAssets.Remove( a );
+			Destroy( a.renderer.material );
 			Destroy( a.gameObject );
 		}
 	}
@@ -910,8 +911,8 @@ public class AssetComponent : MonoBehaviour
 			Texture2D newTexture = a.renderer.material.mainTexture as Texture2D;
 
 			TextureCoordItem tci = _mappedTextureCoords[index][id];
-			// Unlike SetAsset, the target y is used unflipped here.
-			newTexture.SetPixels(tci.TargetPos.x, tci.TargetPos.y, tci.SourceDim.x, tci.SourceDim.y, _refTextures[name + "_" + id]);
+			// As in SetAsset, the target y counts from the top, so it is flipped.
+			newTexture.SetPixels(tci.TargetPos.x, newTexture.height - tci.TargetPos.y - tci.SourceDim.y, tci.SourceDim.x, tci.SourceDim.y, _refTextures[name + "_" + id]);
 			newTexture.Apply(false);
 		}
 	}
@@ -924,7 +925,9 @@ public class AssetComponent : MonoBehaviour
 			_careTimers.Add(name, TimeManager.Instance.MasterSource.TotalTime);
 		}
 
-		PlaceAsset("head_care", name);
+		if (null == IsPlacedAsset("head_care", name)) {
+			PlaceAsset("head_care", name);
+		}
 	}
 
 	public void HideCare( string name )
@@ -937,7 +940,7 @@ public class AssetComponent : MonoBehaviour
 	{
 		try
 		{
-			foreach( KeyValuePair<string, float> t in _careTimers )
+			foreach( KeyValuePair<string, float> t in new Dictionary<string, float>(_careTimers) )
 			{
 				// Icons are hidden about 2 time units after they are shown. A value of -1 marks
 				// one as already hidden.

@@ -49,6 +49,8 @@ public class Fader : MonoBehaviour {
 	}
 
 	void StartFadeIn(float duration) {
+		if(fade == null)
+			return;
 		startTime = Time.realtimeSinceStartup;
 		startValue = fade.Color.a;
 		endValue = 0f;

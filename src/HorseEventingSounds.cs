@@ -69,6 +69,7 @@ public class HorseEventingSounds : MonoBehaviour
 		ambientSource.loop = true;
 		ambientSource.playOnAwake = true;
 		ambientSource.clip = ambientClip;
+		SoundsManager.Instance.PlaySource(ambientSource);
 		
 		calfSource = gameObject.AddComponent<AudioSource>();
 		calfSource.loop = false;
@@ -143,10 +144,10 @@ public class HorseEventingSounds : MonoBehaviour
 	
 	public void StopRewardXpBar()
 	{		
-		// Stops only the first source holding the XP bar clip; any other source still playing it
+		// Stops only the first source playing the XP bar clip; any other source still playing it
 		// keeps going.
 		foreach (AudioSource rewardSource in rewardSources)
-			if (rewardSource.clip == rewardXpBarClip)
+			if (rewardSource.clip == rewardXpBarClip && rewardSource.isPlaying)
 			{
 				rewardSource.Stop();
 				break;

@@ -1073,14 +1073,14 @@ public class InterfaceController : DALTETEC.UI.UIController
 		// This always resumes the time source, even if the popup being closed did not pause it.
 		mainHolder.Pop();
 		
+		TimeManager.Instance.MasterSource.Resume();
+		
 		if (btnPlay != null)
 		{
 			bool isPaused = TimeManager.Instance.MasterSource.IsPaused;
 			btnPlay.Visibility = isPaused;
 			btnPause.Visibility = !isPaused;
 		}
-		
-		TimeManager.Instance.MasterSource.Resume();
 	}
 	/// <summary>
 	/// This closes the front popup without touching the time source or the play and pause buttons.

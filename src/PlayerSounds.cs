@@ -30,7 +30,7 @@ public class PlayerSounds : MonoBehaviour {
 	protected float nextBreathSoundTime;
 
 	private Game gGame;
-	protected float lastVoiceTime = -1;
+	protected float lastVoiceTime = -1.9f;
 
 	void Awake(){
 		GameObject gDummy = GameObject.Find("Game");
@@ -171,7 +171,7 @@ public class PlayerSounds : MonoBehaviour {
 
 	public void PlayVoice()
 	{
-		// Voice lines play at most once per 1.9 s. The starting value of -1 lets the first call
+		// Voice lines play at most once per 1.9 s. The starting value of -1.9 lets the first call
 		// play.
 		if(TimeManager.Instance.MasterSource.TotalTime - lastVoiceTime < 1.9f)
 		{

@@ -152,6 +152,8 @@ public class StableAnimationController : MonoBehaviour {
 			animSpeed = 1 + (movementSpeed - gallopSpeed) * 0.04f;
 			Girl.animation["gallop"].speed = animSpeed;
 			Horse.animation["gallop"].speed = animSpeed;
+			Girl.animation.CrossFade("gallop", 0.5f);
+			Horse.animation.CrossFade("gallop", 0.5f);
 		}
 		
 		HandleRandomAnimations();

@@ -62,7 +62,11 @@ public class WeatherManager : MonoBehaviour
 
             weatherType = value;
 
-            // Invalid casts to -1, so setting Invalid throws on this array access.
+            // Invalid casts to -1 and indexes no weather, so nothing more is applied.
+            if (weatherType == WeatherType.Invalid)
+            {
+                return;
+            }
             RenderSettings.ambientLight = ambientColors [weatherIndex];
 
             skyMaterial.mainTexture = skyTextures [weatherIndex];

@@ -98,6 +98,18 @@ public class CareTests
 	}
 
 	[Fact]
+	public void ACureItemUsedAgainWhileShownKeepsOneIconForTwoSecondsMore()
+	{
+		using (Session game = Owning("curehorse_01", 2)) {
+			Transform bone = GameObject.Find("Player").GetComponent<AssetComponent>().listAttachables[2].bone;
+			game.Run(Care, "wait 1", "move " + CareCell[9], "down", RearLegs, "up", "wait 1", "move " + CareCell[9], "down", RearLegs, "up", "wait 1.5");
+			Assert.NotNull(bone.Find("head_care_back_band"));
+			game.Run("wait 1");
+			Assert.Null(bone.Find("head_care_back_band"));
+		}
+	}
+
+	[Fact]
 	public void AnAppleDroppedOnTheHorseIsEatenFromTheBucket()
 	{
 		using (Session game = new Session("TutorialStep", -1)) {

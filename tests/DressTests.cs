@@ -204,6 +204,15 @@ public class DressTests
 	}
 
 	[Fact]
+	public void ASaveWithNoWeatherEquippedStillLoadsTheStable()
+	{
+		using (Session game = new Session("TutorialStep", -1, "weather_sunny_equipped", "false")) {
+			Assert.Equal(WeatherManager.WeatherType.Invalid, WeatherManager.Instance.Weather);
+			Assert.True(game.Shows("h_statbar"));
+		}
+	}
+
+	[Fact]
 	public void SunnyAgainTakesTheRainAway()
 	{
 		using (Session game = new Session("TutorialStep", -1, "weather_raining_owned", "true", "weather_raining_equipped", "true", "weather_sunny_equipped", "false")) {

@@ -316,6 +316,8 @@ public class EventTests
 			Assert.True(Clock.IsPaused);
 			game.Run(Pause, "wait 0.5");
 			Assert.False(Clock.IsPaused);
+			Assert.False(game.Shows("btn_play"));
+			Assert.True(game.Shows("btn_pause"));
 			Assert.True(game.Shows("Missions"));
 			Assert.False(game.Shows("Game paused"));
 			Assert.False(game.Shows("/ 6"));
