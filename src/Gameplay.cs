@@ -17,7 +17,7 @@ public class Gameplay : MonoBehaviour
 	
     protected Game gGame; //!< Game script
     /// <summary>
-    /// Set to -1 in Awake and never read by the code shown here.
+    /// Set to -1 in Awake and never read.
     /// </summary>
     protected float _offgameTimer; //!< Timer to know when the game is over
     protected float _rewardTimer; //!< Timer to know when the rewards are done

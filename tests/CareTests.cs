@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The care page (issue 11): rubbing care items, cure items, feeding, the mood over time, and the
+/// The care page: rubbing care items, cure items, feeding, the mood over time, and the
 /// progress saved and loaded.
 /// </summary>
 public class CareTests

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The dress page (issue 10): equipping, buying, colours and patterns, weather and the stable spot.
+/// The dress page: equipping, buying, colours and patterns, weather and the stable spot.
 /// </summary>
 public class DressTests
 {

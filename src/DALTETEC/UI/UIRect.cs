@@ -39,7 +39,7 @@ namespace DALTETEC.UI
 
 		/// <summary>
 		/// Snaps a converted value that is within float error of a whole pixel onto it, so pixel
-		/// rects survive the trip through fractions (callers floor widths, IC:530).
+		/// rects survive the trip through fractions (callers floor widths).
 		/// </summary>
 		internal static float ToPixels(float value) {
 			float rounded = (float)System.Math.Round(value);
