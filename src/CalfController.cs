@@ -62,8 +62,8 @@ public class CalfController : MonoBehaviour{
 		
 		ObstaclesManagerScript = gGame.GetObstaclesManager();
 		
-		moveDirection = (DALTETECVector3)transform.forward;
-		targetDirection = (DALTETECVector3)transform.forward;
+		moveDirection = transform.forward;
+		targetDirection = transform.forward;
 	}
 
 
@@ -76,7 +76,7 @@ public class CalfController : MonoBehaviour{
 		if(other.collider.name == "ObstacleCone"){
             ObstaclesManagerScript.NotifyConeCollision();
 		}else if(other.collider.name == "Barrel" || other.collider.name == "BarrelBlue"){
-            other.collider.transform.GetComponent<Barrel>().OnHit((DALTETECVector3)transform.position);
+            other.collider.transform.GetComponent<Barrel>().OnHit(transform.position);
 			// A barrel hit keeps 55% of the current speed, for example 3.0 becomes 1.65, and then
 			// Lerp brings it back toward targetSpeed.
 			moveSpeed *= 0.55f;
@@ -118,8 +118,8 @@ public class CalfController : MonoBehaviour{
 	/// away from the player and turned toward the current obstacle.
 	/// </summary>
 	public void Push (bool isPlayerPushed) {
-	    DALTETECVector3 playerPosition = (DALTETECVector3)player.transform.position;
-		DALTETECVector3 finalDirection = (DALTETECVector3)transform.position - playerPosition;
+	    DALTETECVector3 playerPosition = player.transform.position;
+		DALTETECVector3 finalDirection = transform.position - playerPosition;
 		var dist = finalDirection.magnitude;
 		isPlayerPush = isPlayerPushed;
 		
@@ -134,7 +134,7 @@ public class CalfController : MonoBehaviour{
 			HorseEventingSounds.Instance.PlayCalfSound();
 		
 		
-		DALTETECVector3  p1 = (DALTETECVector3)ObstaclesManagerScript.GetCurrentObstacle().transform.position;
+		DALTETECVector3  p1 = ObstaclesManagerScript.GetCurrentObstacle().transform.position;
 		DALTETECVector3  dirToObstacle = p1 - (DALTETECVector3)transform.position;
 		float d2 = dirToObstacle.magnitude;
 		dirToObstacle.Normalize();
@@ -193,8 +193,8 @@ public class CalfController : MonoBehaviour{
 
 
 	void UpdateMovement () {
-	 DALTETECVector3 p1 = (DALTETECVector3)player.transform.position;
-	    DALTETECVector3 dir = (DALTETECVector3)transform.position - p1;
+	 DALTETECVector3 p1 = player.transform.position;
+	    DALTETECVector3 dir = transform.position - p1;
 		float dist = dir.magnitude;
 		
 		
@@ -228,7 +228,7 @@ public class CalfController : MonoBehaviour{
 		if(targetSpeed <= 0 && moveSpeed <= 0.25f)
 			moveSpeed = 0.0f;
 		
-		controller.SimpleMove((Vector3)(targetDirection * moveSpeed));
+		controller.SimpleMove(targetDirection * moveSpeed);
 		
 		
 		
@@ -249,7 +249,7 @@ public class CalfController : MonoBehaviour{
 		moveDirection.y = 0;
 		moveDirection.Normalize();
 		
-		transform.rotation = (Quaternion)DALTETECMatrix4x4.LookAt(DALTETECVector3.zero,moveDirection, DALTETECVector3.up).rotation;
+		transform.rotation = DALTETECMatrix4x4.LookAt(DALTETECVector3.zero,moveDirection, DALTETECVector3.up).rotation;
 	}
 
 }

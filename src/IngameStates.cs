@@ -46,7 +46,7 @@ public class IngameStates
 
         // Shows place the message near the top of the screen and races lower down. The type is
         // compared by its enum hash code, which is its integer value.
-        if(GameInterface.Instance.GameplayType == (Game.GameplayTypes.show).GetHashCode())
+        if(GameInterface.Instance.GameplayType == (int)Game.GameplayTypes.show)
 		{
             midFlyier = UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleCenter, new UIRect(0.25f, 0.03f, 0.5f, 0.2f), "{msg_event_completed}");
 		}

@@ -1271,7 +1271,7 @@ public class InterfaceController : DALTETEC.UI.UIController
 
 		components.ResetPlayer ();
 
-		AnimationController playerAnims = ((Component) player.transform.Find("PlayerBase")).gameObject.GetComponent<AnimationController>();
+		AnimationController playerAnims = player.transform.Find("PlayerBase").gameObject.GetComponent<AnimationController>();
 		playerAnims.ResetData();
 	}
 	

@@ -91,11 +91,11 @@ public class ObstaclesManager : MonoBehaviour {
 		
 		UnityEngine.Camera cam = UnityEngine.Camera.main;
 		
-		DALTETECVector3 camToObstacle = (DALTETECVector3)(this.ConeRef.transform.position - cam.transform.position);
+		DALTETECVector3 camToObstacle = this.ConeRef.transform.position - cam.transform.position;
 		// Flattened to the ground plane so camera pitch does not change the angle.
 		camToObstacle.y = 0;
 		
-		DALTETECVector3 forw = (DALTETECVector3)cam.transform.forward;
+		DALTETECVector3 forw = cam.transform.forward;
 		forw.y = 0;
 		
 		float sign_dir;
@@ -306,7 +306,7 @@ public class ObstaclesManager : MonoBehaviour {
 		
 		if(this.gGame.GetGameplayType() == Game.GameplayTypes.show)
 		{
-			DALTETECVector3 playerToObstacle 	= 	(DALTETECVector3)(this.currentObstacle.transform.position - this.gGame.GetPlayer().transform.position);
+			DALTETECVector3 playerToObstacle 	= 	this.currentObstacle.transform.position - this.gGame.GetPlayer().transform.position;
 			
 			playerToObstacle.Normalize();
 		

@@ -287,7 +287,7 @@ public class OffgameStates
 	private iTweenAnimator CreateNewTween()
 	{
 		GameObject goTmp = new GameObject("tweenGO");
-		iTweenAnimator tAnimComponent = goTmp.AddComponent<iTweenAnimator>() as iTweenAnimator;
+		iTweenAnimator tAnimComponent = goTmp.AddComponent<iTweenAnimator>();
 		tweenGOList.Add(goTmp);
 		return tAnimComponent;
 	}
@@ -979,14 +979,14 @@ public class OffgameStates
 		
 		if (nMedalImgNumber == 2)
 		{
-			((GameObject.Find("Player").transform.FindChild("PlayerBase")) as Transform).GetComponent<AnimationController>().PlayRewardHappyAnimation();
+			GameObject.Find("Player").transform.FindChild("PlayerBase").GetComponent<AnimationController>().PlayRewardHappyAnimation();
 			rewardParticle = GameObject.Find("RewardParticle").GetComponent<ParticleSystem>();
 			rewardParticle.Play();
 			rewardConfettiTime = TimeManager.Instance.MasterSource.TotalTime;
 		}
 		else
 		{
-			((GameObject.Find("Player").transform.FindChild("PlayerBase")) as Transform).GetComponent<AnimationController>().PlayRewardSadAnimation();
+			GameObject.Find("Player").transform.FindChild("PlayerBase").GetComponent<AnimationController>().PlayRewardSadAnimation();
 		}
 
 		if(nMedalImgNumber == 2)
@@ -1150,7 +1150,7 @@ public class OffgameStates
 		foreach (var te in rewardTexts) te.Destroy();
 		DestroyAchievementPopup();
 
-		((GameObject.Find("Player").transform.FindChild("PlayerBase")) as Transform).GetComponent<AnimationController>().ResetIdleAnimation();
+		GameObject.Find("Player").transform.FindChild("PlayerBase").GetComponent<AnimationController>().ResetIdleAnimation();
 		if (rewardParticle != null)
 			rewardParticle.Stop();
 		rewardConfettiTime = -1f;

@@ -797,7 +797,6 @@ public class StableStates
     public void FillCareTableIcons()
     {
         Debug.Log("** FillCareTableIcons ** " + careTableItems.Count);
-        int numPages = (int)System.Math.Floor((double)(careTableItems.Count / 3d));
 
         bool showbtnup = false;
         bool showbtndn = false;
@@ -833,7 +832,7 @@ public class StableStates
             // numScrolls is the number of rows of three icons, rounded up. deltaScroll is the
             // share of rows visible at once (3 rows out of numScrolls), and that share sets the
             // cursor height on the 145 px track.
-            int numScrolls = (int)System.Math.Ceiling((double)(careTableItems.Count / 3d));
+            int numScrolls = (int)System.Math.Ceiling(careTableItems.Count / 3d);
             float deltaScroll = 3f / numScrolls;
 
             float scrollbarHeight = 145f * deltaScroll;
@@ -878,7 +877,7 @@ public class StableStates
                 showbtndn = true;
             }
 
-            int numScrolls = (int)System.Math.Ceiling((double)(careTableItems.Count / 3d));
+            int numScrolls = (int)System.Math.Ceiling(careTableItems.Count / 3d);
             float deltaScroll = 3f / numScrolls;
             
             float scrollbarHeight = 145f * deltaScroll;
@@ -1004,7 +1003,7 @@ public class StableStates
 
         float xDisplacement = 0f;
 
-        int numScrolls = (int)System.Math.Ceiling((double)(careTableItems.Count / 3d));
+        int numScrolls = (int)System.Math.Ceiling(careTableItems.Count / 3d);
 
         // With three rows or fewer no scroll bar is drawn, so the grid is nudged right into the
         // space the bar would use.
@@ -1370,7 +1369,6 @@ public class StableStates
 
     public void FillDressTableIcons()
     {
-        int numPages = (int)System.Math.Floor((double)(dressTableItems.Count / 3d));
 
         bool showbtnup = false;
         bool showbtndn = false;
@@ -1398,7 +1396,7 @@ public class StableStates
         {
             scrollIconsOverlayBg = new Composition(UIManager.Instance.GetBatch("Offgame_atlas"), DALTETEC.Math.DALTETECMatrix4x4.identity, new Rect(4f, 5f, 2f, 2f), new Rect(564f, 150f, 11f, 145f), UIManager.Instance.GetOverlayRect("Offgame_atlas", "scroll_bg"), true, Color.white);
 
-            int numScrolls = (int)System.Math.Ceiling((double)(dressTableItems.Count / 3d));
+            int numScrolls = (int)System.Math.Ceiling(dressTableItems.Count / 3d);
             float deltaScroll = 3f / numScrolls;
 
             float scrollbarHeight = 145f * deltaScroll;
@@ -1439,7 +1437,7 @@ public class StableStates
                 showbtndn = true;
             }
 
-            int numScrolls = (int)System.Math.Ceiling((double)(dressTableItems.Count / 3d));
+            int numScrolls = (int)System.Math.Ceiling(dressTableItems.Count / 3d);
             float deltaScroll = 3f / numScrolls;
 
             float scrollbarHeight = 145f * deltaScroll;
@@ -1494,7 +1492,7 @@ public class StableStates
 
         float xDisplacement = 0f;
 
-        int numScrolls = (int)System.Math.Ceiling((double)(dressTableItems.Count / 3d));
+        int numScrolls = (int)System.Math.Ceiling(dressTableItems.Count / 3d);
 
         if (numScrolls <= 3)
         {
@@ -2892,11 +2890,11 @@ public class StableStates
                 float screenX = vw.x / Screen.width;
                 float screenY = (Screen.height - vw.y) / Screen.height;
 
-                UIRect rect = (UIRect)_scrRect;
+                UIRect rect = _scrRect;
                 rect.x = screenX - rect.width * 0.5f;
                 rect.y = screenY - rect.height * 0.5f;
 
-                _mouseOverlay.ScreenRect = (Rect)rect;
+                _mouseOverlay.ScreenRect = rect;
 
                 float alphaRelative = tm / (initialTimer + movementTimer);
                 Color c = _mouseOverlay.Color;
@@ -2921,13 +2919,13 @@ public class StableStates
             float screenX = _mousePosition.x / Screen.width;
             float screenY = (Screen.height - _mousePosition.y) / Screen.height;
 
-            UIRect rect = (UIRect)_scrRect;
+            UIRect rect = _scrRect;
             rect.x = screenX - rect.width * 0.5f;
             rect.y = screenY - rect.height * 0.5f;
 
 
-            _mouseOverlay.ScreenRect = (Rect)rect;
-            _mouseOverlayGlow.ScreenRect = (Rect)rect;
+            _mouseOverlay.ScreenRect = rect;
+            _mouseOverlayGlow.ScreenRect = rect;
 
             // The glow uses a fixed 0.17x0.19 rect centred on the pointer, whatever the size of
             // the dragged sprite.
@@ -2936,7 +2934,7 @@ public class StableStates
             rect.x = screenX - rect.width * 0.5f;
             rect.y = screenY - rect.height * 0.5f;
 
-            _mouseOverlayGlow.ScreenRect = (Rect)rect;
+            _mouseOverlayGlow.ScreenRect = rect;
 
 
             RaycastHit hitInfo;

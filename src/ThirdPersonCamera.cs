@@ -18,7 +18,7 @@ public class ThirdPersonCamera : MonoBehaviour
 
     ThirdPersonController thirdPersonController;
     bool finishCamActive;
-    DALTETECVector3 finishOffset = (DALTETECVector3)new Vector3(-3.6f, 1.3f, 4);
+    DALTETECVector3 finishOffset = new DALTETECVector3(-3.6f, 1.3f, 4);
     Game gGame;
 
     void Awake()
@@ -39,7 +39,7 @@ public class ThirdPersonCamera : MonoBehaviour
 
         // Flattened to the ground plane so the camera direction never tilts; if rider and obstacle
         // share x and z the direction has no length.
-        camDir = (DALTETECVector3)fixedTarget.position - (DALTETECVector3)target.position;
+        camDir = fixedTarget.position - target.position;
         camDir.y = 0;
         camDir.Normalize();        
     }
@@ -52,22 +52,22 @@ public class ThirdPersonCamera : MonoBehaviour
     void UpdateFinishCam(float dt)
     {
         DALTETECVector3 position = new DALTETECVector3(0, 0, 0);
-        DALTETECVector3 newFinishOffset = (DALTETECVector3)target.TransformDirection((Vector3)finishOffset);
+        DALTETECVector3 newFinishOffset = target.TransformDirection(finishOffset);
         // Moving a fraction 3*dt of the gap each frame eases the camera toward the finish spot
         // instead of snapping.
-        position = DALTETECVector3.Lerp((DALTETECVector3)transform.position, (DALTETECVector3)target.position + newFinishOffset, 3.0f * dt);
-        transform.position = (Vector3)position;
+        position = DALTETECVector3.Lerp(transform.position, target.position + newFinishOffset, 3.0f * dt);
+        transform.position = position;
 
-        position = (DALTETECVector3)(target.position + target.forward * 0.5f);
+        position = target.position + target.forward * 0.5f;
         // The look height is fixed, so the view stays level whatever the rider's height.
         position.y = 1.75f;
         
-        transform.LookAt((Vector3)position);
+        transform.LookAt(position);
     }
 
     void UpdateThirdPersonCam(float dt)
     {
-        DALTETECVector3 newCamDir = (DALTETECVector3)fixedTarget.position - (DALTETECVector3)target.position;
+        DALTETECVector3 newCamDir = fixedTarget.position - target.position;
         newCamDir.y = 0;
         newCamDir.Normalize();
 
@@ -78,7 +78,7 @@ public class ThirdPersonCamera : MonoBehaviour
         // Example: at speed 20 the wanted distance is 6 + 2 = 8.
         float targetDistance = baseDistance + thirdPersonController.GetSpeed() * 0.1f;
 
-        float angleBetween = DALTETECVector3.Angle(thirdPersonController.moveDirection, (DALTETECVector3)transform.forward);
+        float angleBetween = DALTETECVector3.Angle(thirdPersonController.moveDirection, transform.forward);
         // When the rider moves nearly opposite the camera's facing, stepping further back keeps
         // them in frame.
         if (angleBetween > 150.0f)
@@ -98,9 +98,9 @@ public class ThirdPersonCamera : MonoBehaviour
         // Growing the distance is slower (0.25) than shrinking it (0.4).
         distance = Mathf.Lerp(distance, targetDistance, tactor * dt);
 
-        DALTETECVector3 position = (DALTETECVector3)target.position - camDir * distance;
+        DALTETECVector3 position = target.position - camDir * distance;
 
-        DALTETECVector3 dst = (DALTETECVector3)target.position - worldCenter;
+        DALTETECVector3 dst = target.position - worldCenter;
         float dstMag = dst.magnitude;
         float targetHeigth = baseHeigth;
         float minMag = 50.0f;
@@ -115,13 +115,13 @@ public class ThirdPersonCamera : MonoBehaviour
         heigth = Mathf.Lerp(heigth, targetHeigth, 1.25f * dt);
         position.y = heigth;
 
-        DALTETECVector3 lookPosition = (DALTETECVector3)target.position + camDir * 10.0f;
+        DALTETECVector3 lookPosition = target.position + camDir * 10.0f;
         // The look point drops as the camera rises, so at height 5 it is 1 + (3 - 5) * 0.8 = -0.6,
         // tilting the view down more.
         lookPosition.y = 1.0f + (baseHeigth - targetHeigth) * 0.8f;
 
-        transform.position = (Vector3)position;        
-        transform.LookAt((Vector3)lookPosition);    
+        transform.position = position;        
+        transform.LookAt(lookPosition);    
     }
 
     void LateUpdate()

@@ -9,7 +9,7 @@ public class ThirdPersonCameraNew : MonoBehaviour
     public Transform target;
     float minDistance;
     float baseDistance;    
-    DALTETECVector3 finishOffset = (DALTETECVector3)new Vector3(-3.6f, 1.3f, 4);
+    DALTETECVector3 finishOffset = new DALTETECVector3(-3.6f, 1.3f, 4);
     DALTETECVector3 finishOffsetTarget;
     float finishSpeed = 3;
     float finishHeight = 1.75f;
@@ -68,13 +68,13 @@ public class ThirdPersonCameraNew : MonoBehaviour
 
     public void PlaceForShow()
     {
-        DALTETECVector3 newFinishOffset = (DALTETECVector3)target.TransformDirection((Vector3)finishOffset);
-        transform.position = (Vector3)((DALTETECVector3)target.position + newFinishOffset);
+        DALTETECVector3 newFinishOffset = target.TransformDirection(finishOffset);
+        transform.position = target.position + newFinishOffset;
 
-        DALTETECVector3 lookPos = (DALTETECVector3)(target.position + target.forward * 0.5f);
+        DALTETECVector3 lookPos = target.position + target.forward * 0.5f;
         lookPos.y = finishHeight;
 
-        transform.LookAt((Vector3)lookPos);
+        transform.LookAt(lookPos);
     }
 
     public void SwitchShowCam()
@@ -84,14 +84,14 @@ public class ThirdPersonCameraNew : MonoBehaviour
             showCamType = 2;
             // Each switch swaps start and target offsets so the camera glides between the two show
             // angles in turn.
-            finishOffsetTarget = (DALTETECVector3)new Vector3(-4.7f, 1.3f, 2.2f);
-            finishOffset = (DALTETECVector3)new Vector3(-3.6f, 1.3f, 4);
+            finishOffsetTarget = new DALTETECVector3(-4.7f, 1.3f, 2.2f);
+            finishOffset = new DALTETECVector3(-3.6f, 1.3f, 4);
         }
         else 
         {
             showCamType = 1;
-            finishOffset = (DALTETECVector3)new Vector3(-4.7f, 1.3f, 2.2f);
-            finishOffsetTarget = (DALTETECVector3)new Vector3(-3.6f, 1.3f, 4);
+            finishOffset = new DALTETECVector3(-4.7f, 1.3f, 2.2f);
+            finishOffsetTarget = new DALTETECVector3(-3.6f, 1.3f, 4);
         }
 
         nextCamSwitchTime = TimeManager.Instance.MasterSource.TotalTime + 15;
@@ -111,7 +111,7 @@ public class ThirdPersonCameraNew : MonoBehaviour
             finishHeight = 1.2f;
             finishOffset = new DALTETECVector3(-0.5f, 1, 4.08f);
 
-            transform.position = (Vector3)((DALTETECVector3)target.position + (DALTETECVector3)target.TransformDirection((Vector3)finishOffset));
+            transform.position = target.position + target.TransformDirection(finishOffset);
         }
     }
 
@@ -131,19 +131,19 @@ public class ThirdPersonCameraNew : MonoBehaviour
             // The blend factor reaches 1 four seconds after a switch and Lerp clamps it there;
             // with switchTime at -1 it starts near full.
             newOffset = DALTETECVector3.Lerp(finishOffset, finishOffsetTarget, (TimeManager.Instance.MasterSource.TotalTime - switchTime) * 0.25f);
-            newFinishOffset = (DALTETECVector3)target.TransformDirection((Vector3)newOffset);
+            newFinishOffset = target.TransformDirection(newOffset);
         }
         else
         {
-            newFinishOffset = (DALTETECVector3)target.TransformDirection((Vector3)finishOffset);
+            newFinishOffset = target.TransformDirection(finishOffset);
         }
 
-        position = DALTETECVector3.Lerp((DALTETECVector3)transform.position, (DALTETECVector3)target.position + newFinishOffset, finishSpeed * dt);
-        transform.position = (Vector3)position;
+        position = DALTETECVector3.Lerp(transform.position, target.position + newFinishOffset, finishSpeed * dt);
+        transform.position = position;
 
-        position = (DALTETECVector3)(target.position + target.forward * 0.5f);        
+        position = target.position + target.forward * 0.5f;        
         position.y=finishHeight;
-        transform.LookAt((Vector3)position);
+        transform.LookAt(position);
     }
 
     public void PlaceForBarrel()
@@ -153,8 +153,8 @@ public class ThirdPersonCameraNew : MonoBehaviour
 
         DALTETECVector3 offset = new DALTETECVector3(0, 3, -5.5f);
 
-        transform.position = (Vector3)((DALTETECVector3)target.position + camDirMat * offset);
-        transform.LookAt((Vector3)((DALTETECVector3)thirdPersonController.transform.position + (DALTETECVector3)target.forward * 10.0f));    
+        transform.position = target.position + camDirMat * offset;
+        transform.LookAt(thirdPersonController.transform.position + target.forward * 10.0f);    
     }
 
     void UpdateThirdPersonCam(float dt)
@@ -167,7 +167,7 @@ public class ThirdPersonCameraNew : MonoBehaviour
         }
         DALTETECVector3 newCamDir;
         DALTETECVector3 offset;
-        newCamDir = (DALTETECVector3)target.forward;        
+        newCamDir = target.forward;        
         offset = new DALTETECVector3(0,3,-5.5f);
         
         const float FRICTION = 4.0f;
@@ -244,8 +244,8 @@ public class ThirdPersonCameraNew : MonoBehaviour
 
         offset.z = -baseDistance;
 
-        transform.position = (Vector3)((DALTETECVector3)target.position + camDirMat * offset);
-        transform.LookAt((Vector3)((DALTETECVector3)thirdPersonController.transform.position + camDirMat.zAxis * 10.0f));    
+        transform.position = target.position + camDirMat * offset;
+        transform.LookAt(thirdPersonController.transform.position + camDirMat.zAxis * 10.0f);    
     }
 
     void LateUpdate()

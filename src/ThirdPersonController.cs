@@ -125,7 +125,7 @@ public class ThirdPersonController : MonoBehaviour {
 			// barrel. Contact outside that window is a hit.
 			if(time - lastJumpTime < 0.28 || time - lastJumpTime > 0.69f)
 			{
-				(other.transform.collider.transform.GetComponent<Barrel>() as Barrel).OnHit(base.transform.position);
+				other.transform.collider.transform.GetComponent<Barrel>().OnHit(base.transform.position);
 				// The speed cut to 30% applies at most once per 1.5 s of repeated contact, but
 				// every hit is still reported.
 				if(time - lastCollisionTime > 1.5f || lastCollisionTime < 0)

@@ -163,7 +163,7 @@ public class UIHelper {
 	UIElement MakeLook(OverlaysBatch batch, ButtonStyle s, string sprite, UIRect rect) {
 		Rect imageRect = UIManager.Instance.GetOverlayRect(s.atlas, sprite);
 		if (s.sliced) {
-			return new Composition(batch, DALTETECMatrix4x4.identity, (UIRect)s.core, rect, imageRect, true, Color.white);
+			return new Composition(batch, DALTETECMatrix4x4.identity, s.core, rect, imageRect, true, Color.white);
 		}
 		return new Overlay(batch, DALTETECMatrix4x4.identity, rect, imageRect, Color.white);
 	}
