@@ -74,10 +74,8 @@ public class Game: MonoBehaviour{
 							
 							// On medium the calf starts at a fixed spot, facing +X. Easy and hard
 							// keep the position set in the scene.
-							Vector3 angles = new DALTETEC.Math.DALTETECVector3(0,90,0);
-			
-							calf.transform.position = new DALTETEC.Math.DALTETECVector3(-31,0,-22);
-							calf.transform.rotation = Quaternion.Euler(angles);
+							calf.transform.position = new Vector3(-31,0,-22);
+							calf.transform.rotation = Quaternion.Euler(0,90,0);
 								break;
 								
 						case Difficulties.hard:

@@ -705,14 +705,14 @@ public class GameInterface : UnityEngine.MonoBehaviour
 	/// </summary>
 	public bool AddXp(float howMuch)
 	{
-		float m_mod = 1.0f;
+		float xp_mod = 1.0f;
 		
-		if (_xpLevel < 2) { m_mod = 1.5f; }
-		else if (_xpLevel < 5) { m_mod = 1.25f; }
-		else if (_xpLevel >= 10 && _xpLevel < 20) { m_mod = 0.8f; }
-		else if (_xpLevel >= 20) { m_mod = 0.5f; }
+		if (_xpLevel < 2) { xp_mod = 1.5f; }
+		else if (_xpLevel < 5) { xp_mod = 1.25f; }
+		else if (_xpLevel >= 10 && _xpLevel < 20) { xp_mod = 0.8f; }
+		else if (_xpLevel >= 20) { xp_mod = 0.5f; }
 
-		howMuch *= m_mod;
+		howMuch *= xp_mod;
 		
 		_xp = _xp + (int)howMuch;
 		// Only one level is gained per call. Any xp left above 100 after subtracting 100 is
@@ -994,9 +994,7 @@ public class GameInterface : UnityEngine.MonoBehaviour
 
 	public static double GetTimestampToNow(double timestamp)
 	{
-		double now = DateTimeToTimestamp(System.DateTime.UtcNow);
-		double diff = now - timestamp;
-		return diff;
+		return DateTimeToTimestamp(System.DateTime.UtcNow) - timestamp;
 	}
 	
 	public void SetLastTimePlayed()
@@ -1056,7 +1054,7 @@ public class GameInterface : UnityEngine.MonoBehaviour
 		SaveDressesPattern();
 		SaveDressesColor();
 		SaveDressesEquipped();
-		SaveTutorialShown();
+		SaveGameplayPlayed();
 		SaveAwardsStatus();
 		UnityEngine.PlayerPrefs.SetInt("TutorialCareShown", (tutorialCareShown) ? 1 : 0);
 		UnityEngine.PlayerPrefs.SetInt("TutorialFeedShown", (tutorialFeedShown) ? 1 : 0);
@@ -1074,7 +1072,7 @@ public class GameInterface : UnityEngine.MonoBehaviour
 		timer = 0;
 
 		_initialTimestamp = 0;
-		_difficulty = 0;
+		_difficulty = (int)Game.Difficulties.easy;
 		_gameplayType = 0;
 		weatherType = WeatherManager.WeatherType.Midday;
 		_hungerLevel = 0.0f;
@@ -1131,7 +1129,7 @@ public class GameInterface : UnityEngine.MonoBehaviour
 	{
 		// GetLastTimePlayed must run before LoadHorseStat, because the elapsed-time decay in
 		// UpdateHorseStats reads _initialTimestamp.
-		bool needs_img = GetLastTimePlayed();
+		GetLastTimePlayed();
 		LoadHorseStat();
 		LoadItemTimeStamp();
 		LoadItemCount();
@@ -1199,9 +1197,8 @@ public class GameInterface : UnityEngine.MonoBehaviour
 		UnityEngine.PlayerPrefs.SetString("HorseName", horseName);
 		UnityEngine.PlayerPrefs.SetInt("HorseNameChanged", (horseNameChanged) ? 1 : 0);
 	}
-	public void SaveTutorialShown()
+	public void SaveGameplayPlayed()
 	{
-		// Despite its name, this method saves the GameplayPlayed counters.
 		for (int i = 0; i < 3; i++) { UnityEngine.PlayerPrefs.SetInt("GameplayPlayed" + i, _gameplayPlayed[i]); }
 	}
 
@@ -1224,28 +1221,27 @@ public class GameInterface : UnityEngine.MonoBehaviour
 	public void UpdateHorseStats()
 	{
 		double diff = GetTimestampToNow(_initialTimestamp);
-		float day_diff = UnityEngine.Mathf.Floor((float)diff / 86400.0f);
-		// Despite the name, this value is in minutes: the seconds are divided by 60. Example: 600
-		// s gives 10, which is above 9, so the slower mood rate applies.
-		float hour_diff = (float)diff / 60.0f;
+		// The seconds are divided by 60. Example: 600 s gives 10 minutes, which is above 9, so the
+		// slower mood rate applies.
+		float minutes_diff = (float)diff / 60.0f;
 
 		float initialHungerLevel = UnityEngine.PlayerPrefs.GetFloat("HungerLevel", 55.0f);
 
 		float initialCleanLevel = UnityEngine.PlayerPrefs.GetFloat("CleanLevel", 55.0f);
 
-		float m = UnityEngine.PlayerPrefs.GetFloat("MoodLevel", 55.0f);
+		float initialMoodLevel = UnityEngine.PlayerPrefs.GetFloat("MoodLevel", 55.0f);
 		float morale_reduce_mod = 1.0f;
-		// Above 9 the factor becomes 0.15 * 4.5 = 0.675; otherwise it is 4.5. Example: hour_diff
-		// 20 lowers mood by 20 * 0.131 * 0.675 ≈ 1.77. hour_diff 5 lowers it by 5 * 0.131 * 4.5 ≈
+		// Above 9 the factor becomes 0.15 * 4.5 = 0.675; otherwise it is 4.5. Example: minutes_diff
+		// 20 lowers mood by 20 * 0.131 * 0.675 ≈ 1.77. minutes_diff 5 lowers it by 5 * 0.131 * 4.5 ≈
 		// 2.95.
-		if (hour_diff > 9) { morale_reduce_mod = 0.15f; }
+		if (minutes_diff > 9) { morale_reduce_mod = 0.15f; }
 		morale_reduce_mod *= 4.5f;
 		
 		// Hunger and cleanliness are restored unchanged. Only mood decays with time. The setters
 		// clamp all three values to 0..100.
 		HungerLevel = initialHungerLevel;
 		CleanLevel = initialCleanLevel;
-		MoodLevel = m - hour_diff * 0.131f * morale_reduce_mod;
+		MoodLevel = initialMoodLevel - minutes_diff * 0.131f * morale_reduce_mod;
 
 		// The sad or idle animation is chosen only in these interface states, and only after mood
 		// has been recomputed.
@@ -1470,13 +1466,13 @@ public class GameInterface : UnityEngine.MonoBehaviour
 				break;
 		}
 
-		System.Collections.Generic.List<int[]> listT = new System.Collections.Generic.List<int[]>(startAchievements);
-		int n = UnityEngine.Random.Range(0, listT.Count);
-		CurrentAchievements[0] = listT[n][UnityEngine.Random.Range(0, listT[n].Length)];
-		listT.RemoveAt(n);
+		System.Collections.Generic.List<int[]> groups = new System.Collections.Generic.List<int[]>(startAchievements);
+		int groupIndex = UnityEngine.Random.Range(0, groups.Count);
+		CurrentAchievements[0] = groups[groupIndex][UnityEngine.Random.Range(0, groups[groupIndex].Length)];
+		groups.RemoveAt(groupIndex);
 
-		n = UnityEngine.Random.Range(0, listT.Count);
-		CurrentAchievements[1] = listT[n][UnityEngine.Random.Range(0, listT[n].Length)];
+		groupIndex = UnityEngine.Random.Range(0, groups.Count);
+		CurrentAchievements[1] = groups[groupIndex][UnityEngine.Random.Range(0, groups[groupIndex].Length)];
 
 		UnityEngine.Debug.Log("ACHIEVEMENTS" + CurrentAchievements[0] + " " + CurrentAchievements[1]);
 	}
@@ -1573,12 +1569,12 @@ public class GameInterface : UnityEngine.MonoBehaviour
 		foreach (Dresses d in dressesList)
 		{
 			string[] nameSplitted = d.name.Split('_');
-			bool check = false;
+			bool isPlaceholder = false;
 			if (nameSplitted.Length > 0)
 			{
-				if (nameSplitted[0].Equals("empty")) { check = true; }
+				if (nameSplitted[0].Equals("empty")) { isPlaceholder = true; }
 			}
-			if (d.type == item.type && d.subType == item.subType && !check)
+			if (d.type == item.type && d.subType == item.subType && !isPlaceholder)
 			{
 				d.hasColor = true;
 				d.hasPattern = false;
@@ -1591,12 +1587,12 @@ public class GameInterface : UnityEngine.MonoBehaviour
 		foreach (Dresses d in dressesList)
 		{
 			string[] nameSplitted = d.name.Split('_');
-			bool check = false;
+			bool isPlaceholder = false;
 			if (nameSplitted.Length > 0)
 			{
-				if (nameSplitted[0].Equals("empty")) { check = true; }
+				if (nameSplitted[0].Equals("empty")) { isPlaceholder = true; }
 			}
-			if (d.type == item.type && d.subType == item.subType && !check)
+			if (d.type == item.type && d.subType == item.subType && !isPlaceholder)
 			{
 				d.hasColor = false;
 				d.hasPattern = true;

@@ -189,7 +189,7 @@ public class Gameplay : MonoBehaviour
 		
 		if(gGame.GetGameplayType() == Game.GameplayTypes.barrel)
         {
-            // Hits beyond the third change no achievement. Jump uses achievements 0-2 and other
+            // Hits beyond the third change no achievement. Barrel races use achievements 0-2 and other
             // types use 6-8.
             switch (barrelsHit)
             {

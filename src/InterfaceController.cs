@@ -1335,7 +1335,7 @@ public class InterfaceController : DALTETEC.UI.UIController
 		// help popup opens, which pauses the game.
 		if (GameInterface.Instance.GameplayPlayed[GameInterface.Instance.GameplayType] < 1) {
 			GameInterface.Instance.GameplayPlayed[GameInterface.Instance.GameplayType] = 1; // Mark the gameplay as played
-			GameInterface.Instance.SaveTutorialShown ();
+			GameInterface.Instance.SaveGameplayPlayed ();
 			
 			onHelpRelease (); // Show the help popup the first time
 		}
