@@ -241,8 +241,7 @@ public class ArrowsManager : MonoBehaviour {
 	
 	void Awake() {
 		// Get references.
-		GameObject gameObject = GameObject.Find("Game");
-		gGame = gameObject.GetComponent<Game>();
+		gGame = GameObject.Find("Game").GetComponent<Game>();
 		
 		// Create overlays.
 		arrowGoal = CreateOverlay("Ingame_atlas", "h_dance_goal", 0.426f, 0.165f);
@@ -635,9 +634,9 @@ public class ArrowsManager : MonoBehaviour {
 	public Overlay CreateOverlay(string batchName, string name, float x, float y) {
 		OverlaysBatch batch = UIManager.Instance.GetBatch( batchName );
 		Rect imageRect = UIManager.Instance.GetOverlayRect( batchName, name );
-		UIRect somethng = imageRect;
-		somethng.x = x;
-		somethng.y = y;
-		return new Overlay(batch, DALTETECMatrix4x4.identity, somethng, imageRect, Color.white);
+		UIRect screenRect = imageRect;
+		screenRect.x = x;
+		screenRect.y = y;
+		return new Overlay(batch, DALTETECMatrix4x4.identity, screenRect, imageRect, Color.white);
 	}
 }

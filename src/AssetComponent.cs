@@ -235,14 +235,14 @@ public class AssetComponent : MonoBehaviour
 				string character = string.Empty;
 				string objName = StableStates.GetIdFromItemName(dress.name);
 				
-				// Type 1 is the rider and type 0 the horse. Any other type is skipped entirely.
+				// Only the rider's and the horse's dresses are placed. Any other type is skipped entirely.
 				switch (dress.type)
 				{
-					case 1:
+					case GameInterface.Dresses.GIRL:
 						character = "girl";
 						break;
 					
-					case 0:
+					case GameInterface.Dresses.HORSE:
 						character = "horse";
 
 						if (dress.subType == GameInterface.Dresses.HORSESADDLE)
@@ -264,7 +264,7 @@ public class AssetComponent : MonoBehaviour
 					// Rider attachments are placed without copying the source pixels, because
 					// ColorAsset rewrites the whole texture straight after. An empty model name
 					// places nothing.
-					if (dress.type == 1)
+					if (dress.type == GameInterface.Dresses.GIRL)
 					{
 						if (!dress.model.Equals(string.Empty))
 						{
@@ -350,14 +350,14 @@ public class AssetComponent : MonoBehaviour
 		}	// end foreach
 
 		// Any name outside bg_0 to bg_5 falls back to stable 0.
-		GameInterface.Dresses r = GameInterface.Instance.GetEquippedDressByType(3, -1); // 3 == background(station)
+		GameInterface.Dresses background = GameInterface.Instance.GetEquippedDressByType(GameInterface.Dresses.BACKGROUND, -1);
 		int stationIndex = 0;
-		if ( r.name == "bg_0" ) stationIndex = 0;
-		else if ( r.name == "bg_1" ) stationIndex = 1;
-		else if ( r.name == "bg_2" ) stationIndex = 2;
-		else if ( r.name == "bg_3" ) stationIndex = 3;
-		else if ( r.name == "bg_4" ) stationIndex = 4;
-		else if ( r.name == "bg_5" ) stationIndex = 5;
+		if ( background.name == "bg_0" ) stationIndex = 0;
+		else if ( background.name == "bg_1" ) stationIndex = 1;
+		else if ( background.name == "bg_2" ) stationIndex = 2;
+		else if ( background.name == "bg_3" ) stationIndex = 3;
+		else if ( background.name == "bg_4" ) stationIndex = 4;
+		else if ( background.name == "bg_5" ) stationIndex = 5;
 
 		LocationsComponent locComp = GameObject.Find("Player").GetComponent<LocationsComponent>();
 		if ( locComp != null )
@@ -521,12 +521,12 @@ public class AssetComponent : MonoBehaviour
 		// Coats skin_01 to skin_15 form a 4-wide grid of 512 tiles. For i = 5, skin_06 sits at
 		// (512, 512).
 		for (int i = 0; i < 15; ++i) {
-			string id2 = (i > 8) ? string.Empty + (i + 1) : "0" + (i + 1);
+			string id = (i > 8) ? string.Empty + (i + 1) : "0" + (i + 1);
 			
-			int x2 = (i % 4) * 512;
-			int y2 = Mathf.FloorToInt(i / 4) * 512;
+			int x = (i % 4) * 512;
+			int y = (i / 4) * 512;
 			
-			_mappedTextureCoords[1].Add("skin_" + id2, new TextureCoordItem(new IntPair(x2, y2), new IntPair(512, 512), new IntPair(0, 0), true));
+			_mappedTextureCoords[1].Add("skin_" + id, new TextureCoordItem(new IntPair(x, y), new IntPair(512, 512), new IntPair(0, 0), true));
 		}
 		_mappedTextureCoords[1].Add("skin_17", new TextureCoordItem(new IntPair(1024, 2304), new IntPair(512, 512), new IntPair(0, 0), true));
 		_mappedTextureCoords[1].Add("skin_16", new TextureCoordItem(new IntPair(1536, 2304), new IntPair(512, 512), new IntPair(0, 0), true));
@@ -572,12 +572,12 @@ public class AssetComponent : MonoBehaviour
 		int count = 0;
 		foreach (Item row in listItems)
 		{
-			foreach (KeyValuePair<string, TextureCoordItem> key in _mappedTextureCoords[count])
+			foreach (KeyValuePair<string, TextureCoordItem> entry in _mappedTextureCoords[count])
 			{
 				// Positions are measured from the top, but GetPixels counts rows from the bottom.
 				// The y is flipped: height - y - h.
-				Color[] hueData = sourceTexture[count].GetPixels(key.Value.SourcePos.x, sourceTexture[count].height - key.Value.SourcePos.y - key.Value.SourceDim.y, key.Value.SourceDim.x, key.Value.SourceDim.y);
-				_refTextures.Add(row.name + "_" + key.Key, hueData);
+				Color[] hueData = sourceTexture[count].GetPixels(entry.Value.SourcePos.x, sourceTexture[count].height - entry.Value.SourcePos.y - entry.Value.SourceDim.y, entry.Value.SourceDim.x, entry.Value.SourceDim.y);
+				_refTextures.Add(row.name + "_" + entry.Key, hueData);
 			}
 			
 			++count;
@@ -615,7 +615,7 @@ public class AssetComponent : MonoBehaviour
 		}
 	}
 	
-	int GetAttachedByName( string name )
+	int GetAttachIndexByName( string name )
 	{
 		for ( int i = 0; i < listAttachables.Length; ++i )
 		{
@@ -628,10 +628,10 @@ public class AssetComponent : MonoBehaviour
 	/// <summary>
 	/// Returns the placed copy under the bone by its composed name, or null if there is none.
 	/// </summary>
-	Transform IsPlacedAsset( string attachName, string itemName )
+	Transform FindPlacedAsset( string attachName, string itemName )
 	{
 		string name = attachName + "_" + itemName;
-		int attachIndex = GetAttachedByName(attachName);
+		int attachIndex = GetAttachIndexByName(attachName);
 		if (attachIndex < 0) return null;
 
 		Attachable a = listAttachables [attachIndex];
@@ -827,7 +827,7 @@ public class AssetComponent : MonoBehaviour
 	public Transform PlaceAsset(string attachName, string itemName, bool setPixels)
 	{
 		string name = attachName + "_" + itemName;
-		int attachIndex = GetAttachedByName(attachName);
+		int attachIndex = GetAttachIndexByName(attachName);
 		Attachable attach = listAttachables[attachIndex];
 		
 		Transform myAsset = (Transform)_assets [name];
@@ -870,7 +870,7 @@ public class AssetComponent : MonoBehaviour
 
 	public void RemoveAsset (string attachName, string itemName)
 	{
-		Transform a = IsPlacedAsset( attachName, itemName );
+		Transform a = FindPlacedAsset( attachName, itemName );
 		if ( null != a ) {
 			attachedAssets.Remove( a );
 			Destroy( a.renderer.material );
@@ -880,7 +880,7 @@ public class AssetComponent : MonoBehaviour
 
 	public void ColorAsset( string attachName, string itemName, Color color )
 	{
-		Transform a = IsPlacedAsset( attachName, itemName );
+		Transform a = FindPlacedAsset( attachName, itemName );
 		if ( null == a ) return;
 
 		Debug.Log("!!!!!!!!!!!!!!!!!!!!!! " + color + " " + itemName + " " + inInit);
@@ -902,7 +902,7 @@ public class AssetComponent : MonoBehaviour
 	
 	public void TexturizeAsset(string attachName, string itemName, string name, string id)
 	{
-		Transform a = IsPlacedAsset( attachName, itemName );
+		Transform a = FindPlacedAsset( attachName, itemName );
 		if ( null == a ) return;
 
 		int index = GetIndexByName( name );
@@ -925,7 +925,7 @@ public class AssetComponent : MonoBehaviour
 			_careTimers.Add(name, TimeManager.Instance.MasterSource.TotalTime);
 		}
 
-		if (null == IsPlacedAsset("head_care", name)) {
+		if (null == FindPlacedAsset("head_care", name)) {
 			PlaceAsset("head_care", name);
 		}
 	}

@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class CalfAnimationController : MonoBehaviour 
 {
-	private CalfController thirdPersonController;
+	private CalfController calfController;
 	
-	private Transform Horse;
+	private Transform Calf;
 	
 	private float nextRandomTailTime = -1;
 	private float nextRandomHeadTime = -1;
@@ -15,8 +15,8 @@ public class CalfAnimationController : MonoBehaviour
 	public bool isInStable;
 	
 	void Awake () {
-		thirdPersonController = transform.GetComponent<CalfController>();
-		Horse = transform.Find("calf");
+		calfController = transform.GetComponent<CalfController>();
+		Calf = transform.Find("calf");
 	}
 	
 	void Start () {
@@ -24,55 +24,55 @@ public class CalfAnimationController : MonoBehaviour
 		// Locomotion clips share layer -1, below the random tail (10) and head (11) clips. The
 		// mixing transforms limit those clips to the tail and head bones, so they play over
 		// walking.
-		Horse.animation["idle"].layer = -1;
-		Horse.animation["walk"].layer = -1;
-		Horse.animation["trot"].layer = -1;
+		Calf.animation["idle"].layer = -1;
+		Calf.animation["walk"].layer = -1;
+		Calf.animation["trot"].layer = -1;
 		
-		Horse.animation["idle"].speed = 0.3f;
-		Horse.animation["walk"].speed = 0.5f;
-		Horse.animation["trot"].speed = 0.5f;
+		Calf.animation["idle"].speed = 0.3f;
+		Calf.animation["walk"].speed = 0.5f;
+		Calf.animation["trot"].speed = 0.5f;
 		
 		// Keeps idle, walk and trot cycles in step while cross-fading.
-		Horse.animation.SyncLayer(-1);
-		Horse.animation.Stop();
-		Horse.animation.Play("idle");
+		Calf.animation.SyncLayer(-1);
+		Calf.animation.Stop();
+		Calf.animation.Play("idle");
 		
-		Horse.animation["randomTail"].layer = 10;
+		Calf.animation["randomTail"].layer = 10;
 		Transform curTransform = transform.Find("calf/calf_:ROOT/calf_:tail_j_1");
-		Horse.animation["randomTail"].AddMixingTransform(curTransform);
+		Calf.animation["randomTail"].AddMixingTransform(curTransform);
 		
-		Horse.animation["randomHead"].layer = 11;
+		Calf.animation["randomHead"].layer = 11;
 		curTransform = transform.Find("calf/calf_:ROOT/calf_:spine_j_2/calf_:spine_j_3/calf_:spine_j_4/calf_:head_j_1");
-		Horse.animation["randomHead"].AddMixingTransform(curTransform);
+		Calf.animation["randomHead"].AddMixingTransform(curTransform);
 		
 	}
 	
 	
 	void Update () 
 	{
-		float speed = thirdPersonController.GetSpeed();
-		float targetSpeed = thirdPersonController.GetTargetSpeed();
+		float speed = calfController.GetSpeed();
+		float targetSpeed = calfController.GetTargetSpeed();
 		
 		if (targetSpeed > 0) {
 			if (speed > trotSpeed) {
-				Horse.animation.CrossFade("trot",1);
+				Calf.animation.CrossFade("trot",1);
 			}
 			else if (speed > walkSpeed) {
-				Horse.animation.CrossFade("walk");	
+				Calf.animation.CrossFade("walk");	
 			}
 			else {
-				Horse.animation.CrossFade("idle");		
+				Calf.animation.CrossFade("idle");		
 			}
 		}
 		else {
 			if (speed < 0.3f) {
-				Horse.animation.CrossFade("idle");		
+				Calf.animation.CrossFade("idle");		
 			}
 			else if (speed < trotSpeed - 0.1f){
-				Horse.animation.CrossFade("walk", 0.3f);	
+				Calf.animation.CrossFade("walk", 0.3f);	
 			}
 			else {
-				Horse.animation.CrossFade("trot", 0.3f);	
+				Calf.animation.CrossFade("trot", 0.3f);	
 			}
 		}
 		HandleRandomAnimations();
@@ -88,7 +88,7 @@ public class CalfAnimationController : MonoBehaviour
 	/// </summary>
 	private void HandleRandomAnimations() {
 	
-		float speed = thirdPersonController.GetSpeed();
+		float speed = calfController.GetSpeed();
 		if (speed > trotSpeed) {
 			nextRandomTailTime = -1;
 			nextRandomHeadTime = -1;
@@ -112,18 +112,18 @@ public class CalfAnimationController : MonoBehaviour
 			}
 		}
 		if (!isInStable) {
-			if (thirdPersonController.IsTurningLeft() || thirdPersonController.IsTurningRight()) {
+			if (calfController.IsTurningLeft() || calfController.IsTurningRight()) {
 				nextRandomHeadTime = -1;
 			}
 		}
 		
 		if (TimeManager.Instance.MasterSource.TotalTime > nextRandomTailTime && nextRandomTailTime > 0) {
-			Horse.animation.CrossFade("randomTail");
+			Calf.animation.CrossFade("randomTail");
 			nextRandomTailTime = TimeManager.Instance.MasterSource.TotalTime + 2 + Random.Range(2f,5f);
 		}
 
 		if (TimeManager.Instance.MasterSource.TotalTime > nextRandomHeadTime && nextRandomHeadTime > 0) {
-			Horse.animation.CrossFade("randomHead");
+			Calf.animation.CrossFade("randomHead");
 			nextRandomHeadTime = TimeManager.Instance.MasterSource.TotalTime + 3 + Random.Range(2f,5.5f);
 		}
 	}

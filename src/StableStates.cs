@@ -554,10 +554,10 @@ public class StableStates
         bool trophyGained = false;
         int trophyAlertId = -1;
         if (itemBoughtIsDress) {
-            // Trophies 5 and 6 reward owning every dress of type 0 and type 1. The loop breaks
+            // Trophies 5 and 6 reward owning every horse dress and every girl dress. The loop breaks
             // after the first trophy, so a purchase awards at most one.
             int[] trophyIds = {5, 6};
-            int[] itemTypes = {0, 1};
+            int[] itemTypes = {GameInterface.Dresses.HORSE, GameInterface.Dresses.GIRL};
             for (int i = 0; i < 2; i++){
                 int trophyId = trophyIds[i];
                 if (GameInterface.Instance.GameplayTrophies[trophyId-1] < 1) {
@@ -671,9 +671,9 @@ public class StableStates
             else
             {
 
-                Vector3 _normPos = (_mPos - _mPrevPos);
-                _normPos.Scale(Vector3.right);
-                xDist = _normPos.x;
+                Vector3 mouseDelta = (_mPos - _mPrevPos);
+                mouseDelta.Scale(Vector3.right);
+                xDist = mouseDelta.x;
             }
 
             // This check caps large positive per-frame jumps, such as the pointer re-entering the
@@ -1169,11 +1169,11 @@ public class StableStates
     public void CreateDressTableIcons()
     {
         Debug.Log("CreateDressTableIcons  dressTableTab:" + dressTableTab + " dressTableMiniTab:" + dressTableMiniTab);
-        List<int> tabType = new List<int> { 0,1,2,3 };
+        List<int> tabType = new List<int> { GameInterface.Dresses.HORSE, GameInterface.Dresses.GIRL, GameInterface.Dresses.WEATHER, GameInterface.Dresses.BACKGROUND };
         int type = tabType[dressTableTab - 1];
         List<int> miniTabSubType = new List<int>();
         int subType = -1;
-        if (type == 0)
+        if (type == GameInterface.Dresses.HORSE)
         {
             miniTabSubType = new List<int> { GameInterface.Dresses.HORSESKIN,
                                               GameInterface.Dresses.HORSECRINE,
@@ -1184,7 +1184,7 @@ public class StableStates
             // for horse, 6 for rider) throws.
             subType = miniTabSubType[dressTableMiniTab - 1];
         }
-        else if (type == 1)
+        else if (type == GameInterface.Dresses.GIRL)
         {
             miniTabSubType = new List<int> { GameInterface.Dresses.HEAD,
                                               GameInterface.Dresses.HAIR,
@@ -1208,7 +1208,7 @@ public class StableStates
         //Hair color
         //Jacket/jeans/saddle color
         List<string> colors = new List<string>();
-        if (type == 1)
+        if (type == GameInterface.Dresses.GIRL)
         {
             //human
             if (subType == GameInterface.Dresses.HAIR)
@@ -1271,7 +1271,7 @@ public class StableStates
                                         "dresscolor_255067192"};
             }
         }
-        else if (type == 0)
+        else if (type == GameInterface.Dresses.HORSE)
         {
             //horse
             if (subType == GameInterface.Dresses.HORSECRINE)
@@ -1516,7 +1516,7 @@ public class StableStates
                 Debug.Log("tutStepHorseSelected: "+ tutStepHorseSelected + ", step: " + GameInterface.Instance.TutorialStep);
                 // In tutorial step 2, the equipped horse skin is drawn as unselected until the
                 // player has clicked a horse skin, so the player is prompted to pick one.
-                bool skipDown = (tutStepHorseSelected == false && GameInterface.Instance.TutorialStep == 2 && g.type == 0 && g.subType == GameInterface.Dresses.HORSESKIN);
+                bool skipDown = (tutStepHorseSelected == false && GameInterface.Instance.TutorialStep == 2 && g.type == GameInterface.Dresses.HORSE && g.subType == GameInterface.Dresses.HORSESKIN);
                 if (!skipDown) {
                     btnImg = "item_small_dn";
                 }
@@ -1564,16 +1564,16 @@ public class StableStates
             // than having one per item.
             string[] s = IconId.Split('_');
 
-            string obtainIconId = IconId;
+            string iconName = IconId;
 
             if (s[0].Equals("empty"))
             {
-                obtainIconId = "empty";
+                iconName = "empty";
             }
             
 
 
-            Rect ir = UIManager.Instance.GetOverlayRect("Objects_atlas", obtainIconId);
+            Rect ir = UIManager.Instance.GetOverlayRect("Objects_atlas", iconName);
 
             float margin = 9;
             float paddedWidth = size_x * UnityEngine.Screen.width - 2 * margin;
@@ -1590,7 +1590,7 @@ public class StableStates
             float margin_x = (size_x - width) / 2.0f;
             float margin_y = (size_y - height) / 2.0f;
 
-            Overlay ov = InterfaceController.Instance.CreateOverlay("Objects_atlas", obtainIconId, itemPosition[i - 1][0] + xDisplacement + margin_x, itemPosition[i - 1][1] + margin_y, width, height);
+            Overlay ov = InterfaceController.Instance.CreateOverlay("Objects_atlas", iconName, itemPosition[i - 1][0] + xDisplacement + margin_x, itemPosition[i - 1][1] + margin_y, width, height);
             dressTableItemsOverlays.Add(ov);
         }
     }
@@ -1627,7 +1627,7 @@ public class StableStates
             // The first horse skin click in tutorial step 2 counts even if that skin is already
             // equipped. That is why the equipped branch below still rebuilds the icons to show the
             // selection.
-            if (GameInterface.Instance.TutorialStep == 2 && tutStepHorseSelected == false && d.type == 0 && d.subType == GameInterface.Dresses.HORSESKIN) {
+            if (GameInterface.Instance.TutorialStep == 2 && tutStepHorseSelected == false && d.type == GameInterface.Dresses.HORSE && d.subType == GameInterface.Dresses.HORSESKIN) {
                 tutStepHorseSelected = true;
                 markSelection = true;
                 GameObject.Find("Player").transform.FindChild("PlayerBase").GetComponent<AnimationController>().ShowHorse();
@@ -1697,7 +1697,7 @@ public class StableStates
                 {
                     if (equippedDress != d)
                     {
-                        if (d.type == 1)
+                        if (d.type == GameInterface.Dresses.GIRL)
                         {
                             // The "none" entry and entries without a model have nothing placed on
                             // the rider, so nothing is removed for them.
@@ -1842,7 +1842,7 @@ public class StableStates
             GameInterface.Instance.EquippDress(d);
 
             //WEATHER
-            if (d.type == 2)
+            if (d.type == GameInterface.Dresses.WEATHER)
             {
                 if(itemId == "weather_sunny")
                 {
@@ -1862,7 +1862,7 @@ public class StableStates
             }
 
             //BACKGROUND
-            if (d.type == 3)
+            if (d.type == GameInterface.Dresses.BACKGROUND)
             {
                 // Unknown background names fall back to index 0.
                 int backgroundIndex = 0;
@@ -1915,11 +1915,11 @@ public class StableStates
                                0.49f,
                                0.575f,
                                0.66f};
-        string[] optiomIconsCut = new string[0];
+        string[] miniTabIcons = new string[0];
 
         if (dressTableTab == 1)
         {
-            optiomIconsCut = new string[]{"horse_skin_00",
+            miniTabIcons = new string[]{"horse_skin_00",
                                        "horse_crine",
                                        "horse_socks_01",
                                        "horse_saddle_01",
@@ -1927,7 +1927,7 @@ public class StableStates
         }
         else if (dressTableTab == 2)
         {
-            optiomIconsCut = new string[]{"girl_head_00",
+            miniTabIcons = new string[]{"girl_head_00",
                                        "girl_hair_01",
                                        "girl_jacket_01",
                                        "girl_jeans_00",
@@ -1936,7 +1936,7 @@ public class StableStates
         }
 
 
-        for (int i = 1; i <= optiomIconsCut.Length; i++)
+        for (int i = 1; i <= miniTabIcons.Length; i++)
         {
             float xPos = 0.888f + 0.010f;
             // The active mini tab is a plain overlay, set 0.0105 further right, and is not
@@ -1949,15 +1949,15 @@ public class StableStates
             }
             else
             {
-                int par = i;
-                // par is copied per iteration so each mini tab handler receives its own index.
-                Button.Event onReleaseBtn = delegate () { onMinitabRelease(par); };
+                int miniTab = i;
+                // miniTab is copied per iteration so each mini tab handler receives its own index.
+                Button.Event onReleaseBtn = delegate () { onMinitabRelease(miniTab); };
                 Button btn = InterfaceController.Instance.CreateButton("OffgameAdd_atlas", "minitab", "minitab",
                     xPos, itemPosition[i - 1], onReleaseBtn);
                 dressTableMinitabsBtns.Add(btn);
             }
 
-            Overlay iconoverlay = InterfaceController.Instance.CreateOverlay("Objects_atlas", optiomIconsCut[i - 1], xPos + 0.022f, itemPosition[i - 1] + 0.0075f);
+            Overlay iconoverlay = InterfaceController.Instance.CreateOverlay("Objects_atlas", miniTabIcons[i - 1], xPos + 0.022f, itemPosition[i - 1] + 0.0075f);
             dressTableMinitabsOverlays.Add(iconoverlay);
 
 
@@ -2203,11 +2203,11 @@ public class StableStates
                         if (dresses.subType == GameInterface.Dresses.HORSESADDLE)
                         {
 
-                            string[] tokens2 = dresses.name.Split('_');
+                            string[] nameTokens = dresses.name.Split('_');
 
                             // The saddle bone is taken from the dress name. For example,
                             // "horse_saddle_01" gives "saddle_01".
-                            partBone = tokens2[1] + "_" + tokens2[2];
+                            partBone = nameTokens[1] + "_" + nameTokens[2];
                         }
                         else if (dresses.subType == GameInterface.Dresses.HORSESOCKS)
                         {
@@ -2247,9 +2247,9 @@ public class StableStates
                     if (dresses.subType == GameInterface.Dresses.HORSESADDLE)
                     {
 
-                        string[] tokens2 = dresses.name.Split('_');
+                        string[] nameTokens = dresses.name.Split('_');
 
-                        partBone = tokens2[1] + "_" + tokens2[2];
+                        partBone = nameTokens[1] + "_" + nameTokens[2];
                     }
                     else if (dresses.subType == GameInterface.Dresses.HORSESOCKS)
                     {
@@ -2706,23 +2706,23 @@ public class StableStates
 
         // Hit points are read in the player's local space, so zone bounds hold whatever the
         // horse's world position. y is height, and z runs from the rear (negative) to the front.
-        Vector3 hv = _player.InverseTransformPoint(hitInfo.point);
+        Vector3 localHit = _player.InverseTransformPoint(hitInfo.point);
 
-        float yVal = hv.y;
-        float zVal = hv.z;
+        float yVal = localHit.y;
+        float zVal = localHit.z;
 
         // Rubbing time grows at twice real time, so the 3.5 threshold in UpdateMouseOverlay is
         // reached after 1.75 s on a valid zone.
         float timeProportion = 2f;
 
-        GameInterface.Item.HorseZone name = GameInterface.Item.HorseZone.All;
+        GameInterface.Item.HorseZone zone = GameInterface.Item.HorseZone.All;
         // Below 0.55 the hit can match both ground and legs. Any matching zone in the item's mask
         // makes the point valid.
         if (yVal < 0.55f)
         {
             //ground
-            name = GameInterface.Item.HorseZone.Ground;
-            if ((_currentItem.zoneMask & name) > 0){
+            zone = GameInterface.Item.HorseZone.Ground;
+            if ((_currentItem.zoneMask & zone) > 0){
                 correctPoint = true;
             }
         }
@@ -2733,16 +2733,16 @@ public class StableStates
             if (zVal < 1.1f && zVal > 0f)
             {
                 //front legs
-                name = GameInterface.Item.HorseZone.FrontLegs;
-                if ((_currentItem.zoneMask & name) > 0){
+                zone = GameInterface.Item.HorseZone.FrontLegs;
+                if ((_currentItem.zoneMask & zone) > 0){
                     correctPoint = true;
                 }
             }
             else if (zVal < 0f && zVal > -0.7f)
             {
                 //rear legs
-                name = GameInterface.Item.HorseZone.RearLegs;
-                if ((_currentItem.zoneMask & name) > 0){
+                zone = GameInterface.Item.HorseZone.RearLegs;
+                if ((_currentItem.zoneMask & zone) > 0){
                     correctPoint = true;
                 }
             }
@@ -2752,8 +2752,8 @@ public class StableStates
             if (zVal < 1.1f && zVal > -0.7f)
             {
                 //body
-                name = GameInterface.Item.HorseZone.Body;
-                if ((_currentItem.zoneMask & name) > 0){
+                zone = GameInterface.Item.HorseZone.Body;
+                if ((_currentItem.zoneMask & zone) > 0){
                     correctPoint = true;
                 }
             }
@@ -2793,7 +2793,7 @@ public class StableStates
             _mouseOverlayGlow.Visibility = false;
         }
 
-        _prevHitPoint = hv;
+        _prevHitPoint = localHit;
         Debug.Log("zval "+zVal + "yVAl " + yVal);
 
         return correctPoint;
@@ -2845,40 +2845,40 @@ public class StableStates
 
             // The target is a fixed point in screen pixels with origin at the bottom left: 80%
             // across and 22% up, or 26% on the feed page.
-            Vector3 vctr = new Vector3(Screen.width * 0.8f, Screen.height * 0.22f, 0) - lastMousePoint;
+            Vector3 toStats = new Vector3(Screen.width * 0.8f, Screen.height * 0.22f, 0) - lastMousePoint;
 
             if (InterfaceController.Instance.State == InterfaceController.FeedPage) {
-                vctr = new Vector3(Screen.width * 0.8f, Screen.height * 0.26f, 0) - lastMousePoint;
+                toStats = new Vector3(Screen.width * 0.8f, Screen.height * 0.26f, 0) - lastMousePoint;
             }
 
-            Vector3 dir = vctr.normalized;
-            float mag = vctr.magnitude;
+            Vector3 dir = toStats.normalized;
+            float mag = toStats.magnitude;
 
             //timers moving the overlay
             float initialTimer = 0.3f;
             float movementTimer = 0.7f;
 
-            float tm = TimeManager.Instance.MasterSource.TotalTime - moveToStatTimer;
+            float elapsed = TimeManager.Instance.MasterSource.TotalTime - moveToStatTimer;
             float t = 0;
 
             // On the feed page the item waits 0.3 s and then moves for 0.7 s. Elsewhere it moves
             // from the start, so t reaches 1 at 0.7 s and the item keeps going along the same line
             // until 1.0 s.
             if (InterfaceController.Instance.State == InterfaceController.FeedPage) {
-                if (tm < initialTimer) {
+                if (elapsed < initialTimer) {
                     t = 0f;
                 } else {
-                    t = (tm - initialTimer) / movementTimer;
+                    t = (elapsed - initialTimer) / movementTimer;
                 }
             } else {
-                t = (tm / movementTimer);
+                t = (elapsed / movementTimer);
             }
 
-            Vector3 vw = lastMousePoint + t * mag * dir;
+            Vector3 overlayPos = lastMousePoint + t * mag * dir;
 
             // After 1.0 s in total the overlay is destroyed and the timer reset. Until then the
             // drag loop stays idle because moveToStatTimer is set.
-            if (tm > initialTimer + movementTimer)
+            if (elapsed > initialTimer + movementTimer)
             {
                 moveToStatTimer = -1f;
 
@@ -2887,8 +2887,8 @@ public class StableStates
             }
             else
             {
-                float screenX = vw.x / Screen.width;
-                float screenY = (Screen.height - vw.y) / Screen.height;
+                float screenX = overlayPos.x / Screen.width;
+                float screenY = (Screen.height - overlayPos.y) / Screen.height;
 
                 UIRect rect = _scrRect;
                 rect.x = screenX - rect.width * 0.5f;
@@ -2896,7 +2896,7 @@ public class StableStates
 
                 _mouseOverlay.ScreenRect = rect;
 
-                float alphaRelative = tm / (initialTimer + movementTimer);
+                float alphaRelative = elapsed / (initialTimer + movementTimer);
                 Color c = _mouseOverlay.Color;
 
                 // The feed page fades over the full 1.0 s. Elsewhere the fade follows t, so the
