@@ -44,8 +44,7 @@ public class IngameStates
         timer.Transform = DALTETECMatrix4x4.TRS(DALTETECVector3.zero, DALTETECQuaternion.identity, new DALTETECVector3(0.95f, 0.95f, 1));
         timer.Text = StringUtils.MillisecondsToTime(0, false);
 
-        // Shows place the message near the top of the screen and races lower down. The type is
-        // compared by its enum hash code, which is its integer value.
+        // Shows place the message near the top of the screen and races lower down.
         if(GameInterface.Instance.GameplayType == (int)Game.GameplayTypes.show)
 		{
             midFlyier = UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleCenter, new UIRect(0.25f, 0.03f, 0.5f, 0.2f), "{msg_event_completed}");

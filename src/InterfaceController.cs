@@ -532,16 +532,16 @@ public class InterfaceController : DALTETEC.UI.UIController
 	
 	public void CreateHorseStatusPanel(float x, float y, string bgCut)
 	{
-		float dxxs = 0.042f;
-		float dxxb = 0.031f;
-		float dxxhpb=0.019f;
+		float starDx = 0.042f;
+		float xpBarDx = 0.031f;
+		float happyBarDx=0.019f;
 		statsTableBg = UIHelper.Instance.CreateComposition("h_statbar",new UIRect(0,0.006f,1,0.083f));
-		statsOverlays.Add(UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_star", 0.216f + dxxs,0.010f));
-		statsOverlays.Add(UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_barbg", 0.278f+ dxxb, 0.021f));
-		statsOverlays.Add(xpBar = UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_xpbar", 0.280f + dxxb, 0.023f));
-		statsOverlays.Add(UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_happyicon", 0.547f+dxxhpb+0.002f,0.012f));
-		statsOverlays.Add(UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_barhappybg", 0.595f+dxxhpb, 0.021f));
-		statsOverlays.Add(happyBar = UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_happybar", 0.595f+dxxhpb, 0.023f));
+		statsOverlays.Add(UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_star", 0.216f + starDx,0.010f));
+		statsOverlays.Add(UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_barbg", 0.278f+ xpBarDx, 0.021f));
+		statsOverlays.Add(xpBar = UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_xpbar", 0.280f + xpBarDx, 0.023f));
+		statsOverlays.Add(UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_happyicon", 0.547f+happyBarDx+0.002f,0.012f));
+		statsOverlays.Add(UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_barhappybg", 0.595f+happyBarDx, 0.021f));
+		statsOverlays.Add(happyBar = UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_happybar", 0.595f+happyBarDx, 0.023f));
 		// The cursor starts at the end of the full bar. Its x is converted from pixels to a
 		// fraction of the screen width.
 		statsOverlays.Add(happyCursor = UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_currentcursor", happyBar.ScreenRect.xMax/Screen.width, 0.018f));
@@ -555,7 +555,7 @@ public class InterfaceController : DALTETEC.UI.UIController
 		txtStatsLevel = new BitmapFontText();
 		txtStatsLevel.Font = UIManager.Instance.GetFont ("yikes_small_font");
 		txtStatsLevel.Align = BitmapFontText.TextAlign.MiddleCenter;
-		txtStatsLevel.ScreenRect = new UIRect(0.216f + dxxs, 0.017f, 0.051f, 0.058f);
+		txtStatsLevel.ScreenRect = new UIRect(0.216f + starDx, 0.017f, 0.051f, 0.058f);
 		shownLevel = GameInterface.Instance.XpLevel;
 		txtStatsLevel.Text = shownLevel.ToString();
 		
@@ -932,7 +932,7 @@ public class InterfaceController : DALTETEC.UI.UIController
 		{
 			string achievements_text = string.Empty;
 			string achievements_text2 = string.Empty;
-			string current_movements = string.Empty;
+			string current_event_short = string.Empty;
 			string current_difficulty = string.Empty;
 			string request_bronze = string.Empty;
 			string request_silver = string.Empty;
@@ -965,7 +965,7 @@ public class InterfaceController : DALTETEC.UI.UIController
 			Debug.Log("SHOW WITH" + GameInterface.Instance.barrel_times[0][0]);
 			Debug.Log("SHOW WITH" + GameInterface.Instance.barrel_times[0][1]);
 			switch(GameInterface.Instance.GameplayType) {
-			case 0: current_movements = "{barrel_racing_short} -"; 
+			case (int)Game.GameplayTypes.barrel: current_event_short = "{barrel_racing_short} -"; 
 				request_bronze = "{finish_the_race}";
 				// barrel_times and calf_times hold seconds, indexed by difficulty and then by
 				// medal (0 is silver, 1 is gold). show_times is printed as a plain number of
@@ -979,7 +979,7 @@ public class InterfaceController : DALTETEC.UI.UIController
 				textsAndImage.Add("movements_text_gold", new Popup.ItemDesc(false, string.Empty));
 
 				break;
-			case 1: current_movements = "{calf_cutting_short} -"; 
+			case (int)Game.GameplayTypes.calf: current_event_short = "{calf_cutting_short} -"; 
 				request_bronze = "{finish_the_race}";
 				request_silver = DALTETEC.Core.StringUtils.MillisecondsToTime(GameInterface.Instance.calf_times[GameInterface.Instance.Difficulty][0],false);
 				request_gold = DALTETEC.Core.StringUtils.MillisecondsToTime(GameInterface.Instance.calf_times[GameInterface.Instance.Difficulty][1],false);
@@ -987,7 +987,7 @@ public class InterfaceController : DALTETEC.UI.UIController
 				textsAndImage.Add("movements_text_silver", new Popup.ItemDesc(false, string.Empty));
 				textsAndImage.Add("movements_text_gold", new Popup.ItemDesc(false, string.Empty));
 				break;
-			case 2: current_movements = "{horse_showmanship_short} -";
+			case (int)Game.GameplayTypes.show: current_event_short = "{horse_showmanship_short} -";
 				request_bronze = "{finish_the_show}";
 				request_silver = GameInterface.Instance.show_times[GameInterface.Instance.Difficulty][0].ToString();
 				request_gold = GameInterface.Instance.show_times[GameInterface.Instance.Difficulty][1].ToString();
@@ -998,11 +998,11 @@ public class InterfaceController : DALTETEC.UI.UIController
 				break;
 			}
 			switch(GameInterface.Instance.Difficulty) {
-				case 0: current_difficulty = "{easy_uppercase}";
+				case (int)Game.Difficulties.easy: current_difficulty = "{easy_uppercase}";
 					break;
-				case 1: current_difficulty = "{medium_uppercase}"; 
+				case (int)Game.Difficulties.medium: current_difficulty = "{medium_uppercase}"; 
 					break;
-				case 2: current_difficulty = "{hard_uppercase}"; 
+				case (int)Game.Difficulties.hard: current_difficulty = "{hard_uppercase}"; 
 					break;
 			}
 			switch (medal)
@@ -1028,7 +1028,7 @@ public class InterfaceController : DALTETEC.UI.UIController
 					current_gold = "{your_current_medal}";
 					break;
 			}
-			textsAndImage.Add("event_short", new Popup.ItemDesc(true, current_movements));
+			textsAndImage.Add("event_short", new Popup.ItemDesc(true, current_event_short));
 			textsAndImage.Add("diff_short", new Popup.ItemDesc(true, current_difficulty));
 			textsAndImage.Add("request_bronze", new Popup.ItemDesc(true, request_bronze));
 			textsAndImage.Add("request_silver", new Popup.ItemDesc(true, request_silver));
@@ -1092,12 +1092,11 @@ public class InterfaceController : DALTETEC.UI.UIController
 
 	public float achievementShowTime1 = -1;
 	public float achievementShowTime2 = -1;
-	public void ShowAchievementPopup(int id,GameInterface.Achievement.state state,int type,int _prize) {
+	public void ShowAchievementPopup(int id,GameInterface.Achievement.state state,int type,int prize) {
 		bool firstAchievement = true;
 		float x=0.1968f;
 		float y=0.7300f;
 		float height=0.1100f;
-		int prize = _prize;
 		
 		// At most two result rows exist at a time. The second row sits one row height (0.11) below
 		// the first. A third call while both rows are shown overwrites the second row's fields,
@@ -1311,12 +1310,10 @@ public class InterfaceController : DALTETEC.UI.UIController
 	{
 		Debug.Log ("HELP PLAY");
 		HorseEventingSounds.Instance.PlayClickSound();
-		bool isPaused = TimeManager.Instance.MasterSource.IsPaused;
-		// isPaused is read again after HidePopup, because HidePopup has already resumed time.
 		HidePopup();
 		if (btnPlay != null)
 		{
-			isPaused = TimeManager.Instance.MasterSource.IsPaused;
+			bool isPaused = TimeManager.Instance.MasterSource.IsPaused;
 			btnPlay.Visibility = isPaused;
 			btnPause.Visibility = !isPaused;
 		}
@@ -1480,8 +1477,8 @@ public class InterfaceController : DALTETEC.UI.UIController
 		AddElementToTooltip("text", titleText);
 		
 		// Add the icons
-		Overlay starIcon = UIHelper.Instance.CreateOverlay("Offgame_atlas", "creditIcon", lastCharRect.xMin, lastCharRect.yMax - 0.048f);
-		AddElementToTooltip("c", starIcon);
+		Overlay coinIcon = UIHelper.Instance.CreateOverlay("Offgame_atlas", "creditIcon", lastCharRect.xMin, lastCharRect.yMax - 0.048f);
+		AddElementToTooltip("c", coinIcon);
 		
 		EndTooltip(new RectOffset(16, 16, 20, 20)); // Some paddings
 	}

@@ -167,13 +167,13 @@ public class OffgameStates
 			int nMedal = -1;
 			switch (nEvent)
 			{
-				case 0:
+				case (int)Game.GameplayTypes.barrel:
 					nMedal = GameInterface.Instance.barrelMedals[nDiff];
 					break;
-				case 1:
+				case (int)Game.GameplayTypes.calf:
 					nMedal = GameInterface.Instance.calfMedals[nDiff];
 					break;
-				case 2:
+				case (int)Game.GameplayTypes.show:
 					nMedal = GameInterface.Instance.showMedals[nDiff];
 					break;
 			}
@@ -479,15 +479,15 @@ public class OffgameStates
 		}
 		// Until the wrap the grown part starts at the old XP mark; after it, the bar refills from
 		// 0.
-		int iPrevX = rewLevelUpDone? 0 : rewPrevXp;
+		int iPrevXp = rewLevelUpDone? 0 : rewPrevXp;
 
 		rewXpAnim = xp;
 		UIElement eTmp = rewXp.GetElement("bar_grow");
 		Rect rTmp = rewXpBarRect;
-		rTmp.xMin += Mathf.RoundToInt(rewXpBarRect.width * iPrevX*0.01f);
-		// Width is in pixels of the full bar. For example, on a 200 px bar with iPrevX 40 and
+		rTmp.xMin += Mathf.RoundToInt(rewXpBarRect.width * iPrevXp*0.01f);
+		// Width is in pixels of the full bar. For example, on a 200 px bar with iPrevXp 40 and
 		// rewXpAnim 70, the rect starts 80 px in and is 60 px wide.
-		rTmp.width = Mathf.RoundToInt(rewXpBarRect.width * (rewXpAnim-iPrevX)*0.01f);
+		rTmp.width = Mathf.RoundToInt(rewXpBarRect.width * (rewXpAnim-iPrevXp)*0.01f);
 		eTmp.ScreenRect = rTmp;
 	}
 	public void RewardXpBarTWC(object v)
@@ -718,11 +718,11 @@ public class OffgameStates
 		rewBg.AddElement("bg2", UIHelper.Instance.CreateOverlay("OffgameAdd_atlas", "h_bgleftcap", 0.333f, 0.035f));
 		
 		int nMedalImgNumber = 0;
-		int nMedals = 0;
+		int nBestMedal = 0;
 		
 		switch(nGameplayType)
 		{
-			case 0:
+			case (int)Game.GameplayTypes.barrel:
 				// Lower time is better: index 1 holds the gold limit and index 0 the silver limit.
 				// Showmanship below instead counts movements, where a higher count is better.
 				if (fGameTime<= GameInterface.Instance.barrel_times[nGameplayDifficulty][1])
@@ -740,11 +740,11 @@ public class OffgameStates
 				{
 					GameInterface.Instance.barrelMedals[nGameplayDifficulty] = nMedalImgNumber;
 				}
-				// nMedals is the stored best, shown as "highest score"; nMedalImgNumber is this
+				// nBestMedal is the stored best, shown as "highest score"; nMedalImgNumber is this
 				// run's medal.
-				nMedals = GameInterface.Instance.barrelMedals[nGameplayDifficulty];
+				nBestMedal = GameInterface.Instance.barrelMedals[nGameplayDifficulty];
 				break;
-			case 1:
+			case (int)Game.GameplayTypes.calf:
 				if (fGameTime <= GameInterface.Instance.calf_times[nGameplayDifficulty][1])
 				{
 					nMedalImgNumber = 2;
@@ -757,9 +757,9 @@ public class OffgameStates
 				{
 					GameInterface.Instance.calfMedals[nGameplayDifficulty] = nMedalImgNumber;
 				}
-				nMedals = GameInterface.Instance.calfMedals[nGameplayDifficulty];
+				nBestMedal = GameInterface.Instance.calfMedals[nGameplayDifficulty];
 				break;
-			case 2:
+			case (int)Game.GameplayTypes.show:
 				if (nDanceMovements >= GameInterface.Instance.show_times[nGameplayDifficulty][1])
 				{
 					nMedalImgNumber = 2;
@@ -772,7 +772,7 @@ public class OffgameStates
 				{
 					GameInterface.Instance.showMedals[nGameplayDifficulty] = nMedalImgNumber;
 				}
-				nMedals = GameInterface.Instance.showMedals[nGameplayDifficulty];
+				nBestMedal = GameInterface.Instance.showMedals[nGameplayDifficulty];
 				break;
 		}
 
@@ -784,7 +784,7 @@ public class OffgameStates
 		}
 		
 		rewHighestScore = new UICollection();
-		switch(nMedals)
+		switch(nBestMedal)
 		{
 			case 0:		rewHighestScore.AddElement("medal", UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_bronzesmall", 0.755f, 0.196f)); break;
 			case 1:		rewHighestScore.AddElement("medal", UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_silversmall", 0.755f, 0.196f)); break;
@@ -804,22 +804,22 @@ public class OffgameStates
 		rewTime = new UICollection();
 		switch(nGameplayType)
 		{
-			case 0:		rewBg.AddElement("title1", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.442f, 0.113f, 0.2671f, 0.0583333f), "{barrel_racing_short} -"));
+			case (int)Game.GameplayTypes.barrel:		rewBg.AddElement("title1", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.442f, 0.113f, 0.2671f, 0.0583333f), "{barrel_racing_short} -"));
 				rewTime.AddElement("time", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.658f, 0.331f, 0.1f, 0.05208f), StringUtils.MillisecondsToTime(fGameTime, false)));
 				rewTime.AddElement("time_icon", UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_tmeicon", 0.530f+fXoffset, 0.333f)); break;
-			case 1:		rewBg.AddElement("title1", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.442f, 0.113f, 0.2671f, 0.0583333f), "{calf_cutting_short} -"));
+			case (int)Game.GameplayTypes.calf:		rewBg.AddElement("title1", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.442f, 0.113f, 0.2671f, 0.0583333f), "{calf_cutting_short} -"));
 				rewTime.AddElement("time", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.658f, 0.331f, 0.1f, 0.05208f), StringUtils.MillisecondsToTime(fGameTime, false)));
 				rewTime.AddElement("time_icon", UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_tmeicon", 0.530f+fXoffset, 0.333f)); break;
-			case 2:		rewBg.AddElement("title1", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.442f, 0.113f, 0.2671f, 0.0583333f), "{horse_showmanship_short} -"));
+			case (int)Game.GameplayTypes.show:		rewBg.AddElement("title1", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.442f, 0.113f, 0.2671f, 0.0583333f), "{horse_showmanship_short} -"));
 				rewTime.AddElement("moves", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.656f, 0.331f, 0.1f, 0.05208f), nDanceMovements.ToString()));
 				rewTime.AddElement("moves_text", UIHelper.Instance.CreateText("yikes_small_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.376f, 0.333f, 0.200f, 0.05416f), "{reward_movements}")); break;
 		}
 		
 		switch(nGameplayDifficulty)
 		{
-			case 0:		rewBg.AddElement("title2", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleLeft, new UIRect(0.726f, 0.113f, 0.2671f, 0.0583333f), "{easy_uppercase}")); break;
-			case 1:		rewBg.AddElement("title2", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleLeft, new UIRect(0.726f, 0.113f, 0.2671f, 0.0583333f), "{medium_uppercase}")); break;
-			case 2:		rewBg.AddElement("title2", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleLeft, new UIRect(0.726f, 0.113f, 0.2671f, 0.0583333f), "{hard_uppercase}")); break;
+			case (int)Game.Difficulties.easy:		rewBg.AddElement("title2", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleLeft, new UIRect(0.726f, 0.113f, 0.2671f, 0.0583333f), "{easy_uppercase}")); break;
+			case (int)Game.Difficulties.medium:		rewBg.AddElement("title2", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleLeft, new UIRect(0.726f, 0.113f, 0.2671f, 0.0583333f), "{medium_uppercase}")); break;
+			case (int)Game.Difficulties.hard:		rewBg.AddElement("title2", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleLeft, new UIRect(0.726f, 0.113f, 0.2671f, 0.0583333f), "{hard_uppercase}")); break;
 		}
 		
 		rewHighestScore.AddElement("text", UIHelper.Instance.CreateText("yikes_small_font", BitmapFontText.TextAlign.MiddleCenter, new UIRect(0.538f, 0.221f, 0.20625f, 0.05416f), "{your_highest_score}", true));
@@ -1282,7 +1282,7 @@ public class OffgameStates
 		float fMouseY = (Screen.height - _mousePosition.y)/Screen.height;
 		
 		int nTrophy = 1;
-		float fXTrophy = 0f;
+		float fTrophyDy = 0f;
 		
 		// The cursor is converted to screen fractions, with y flipped to count from the top. The
 		// trophies form a 4x2 grid of cells starting at startAchievementX/Y.
@@ -1305,15 +1305,13 @@ public class OffgameStates
 				nTrophy = 4;
 			}
 			
-			// Despite its name, fYTrophy holds the horizontal left edge of the hovered cell, used
-			// for the glow rect below.
-			float fYTrophy = startAchievementX+(nTrophy-1)*achievementsWidth;
+			float fTrophyX = startAchievementX+(nTrophy-1)*achievementsWidth;
 			
 			if (fMouseY > startAchievementY+achievementsHeight)
 			{
 				nTrophy += 4;
-				fXTrophy = achievementsHeight;
-				fYTrophy = startAchievementX+(nTrophy-5)*achievementsWidth;
+				fTrophyDy = achievementsHeight;
+				fTrophyX = startAchievementX+(nTrophy-5)*achievementsWidth;
 			}
 			
 			achievementRequest.Text = "{achievement_cond"+nTrophy+"}";
@@ -1342,9 +1340,9 @@ public class OffgameStates
 				}
 			}
 			// Shifts the glow up and left so it frames the trophy image.
-			fXTrophy -= 0.015f;
-			fYTrophy -= 0.023f;
-			achievementGlow.ScreenRect = new UIRect(fYTrophy, startAchievementY+fXTrophy, 0.145f, 0.155f);
+			fTrophyDy -= 0.015f;
+			fTrophyX -= 0.023f;
+			achievementGlow.ScreenRect = new UIRect(fTrophyX, startAchievementY+fTrophyDy, 0.145f, 0.155f);
 			achievementGlow.Visibility = true;
 			Color cTmp = Color.white;
 			cTmp.a = 0.80f;
@@ -1435,12 +1433,12 @@ public class OffgameStates
 				achievementPopupCond2 = UIHelper.Instance.CreateText("yikes_small_font", BitmapFontText.TextAlign.MiddleLeft, new UIRect(fX+0.32f, fY+0.08f, 0.10f, 0f), "20", true);
 			
 			achievementPopupCondStar = UIHelper.Instance.CreateOverlay("Objects_atlas", "h_star", fX+0.311f, fY+0.045f);
-			// Raising depth keeps the popup pieces above the page underneath. In state 7 they are
-			// also given the full-screen "tooltip" scissor rect.
+			// Raising depth keeps the popup pieces above the page underneath. On the reward page
+			// they are also given the full-screen "tooltip" scissor rect.
 			achievementPopupCondStar.Depth++;
 			achievementPopupCond2.Depth++;
 			achievementPopupCondStar.Depth++;
-			if (InterfaceController.Instance.State == 7)
+			if (InterfaceController.Instance.State == InterfaceController.RewardPage)
 			{
 				achievementPopupCond2.SetScissorRect("tooltip", new UIRect(0f, 0f, 1f, 1f));
 				achievementPopupCondStar.SetScissorRect("tooltip", new UIRect(0f, 0f, 1f, 1f));
@@ -1451,7 +1449,7 @@ public class OffgameStates
 		achievementPopupBg.Depth++;
 		achievementPopupTrophy.Depth++;
 		achievementPopupCond.Depth++;
-		if (InterfaceController.Instance.State == 7)
+		if (InterfaceController.Instance.State == InterfaceController.RewardPage)
 		{
 			achievementPopupBg.SetScissorRect("tooltip", new UIRect(0f, 0f, 1f, 1f));
 			achievementPopupTrophy.SetScissorRect("tooltip", new UIRect(0f, 0f, 1f, 1f));
@@ -1658,19 +1656,19 @@ public class OffgameStates
 		HorseEventingSounds.Instance.PlayClickSound();
 		
 		// Sets the difficulty, type and missions of the chosen event before loading the level.
-		InterfaceController.Instance.State = 11;
+		InterfaceController.Instance.State = InterfaceController.LoadingPage;
 		GameInterface.Instance.Difficulty = difficulty;
 		GameInterface.Instance.GameplayType = gameplayType;
 		
 		switch(gameplayType)
 		{
-			case 0:
+			case (int)Game.GameplayTypes.barrel:
 				GameInterface.Instance.SetAchievements(Game.GameplayTypes.barrel);
 				break;
-			case 1:
+			case (int)Game.GameplayTypes.calf:
 				GameInterface.Instance.SetAchievements(Game.GameplayTypes.calf);
 				break;
-			case 2:
+			case (int)Game.GameplayTypes.show:
 				GameInterface.Instance.SetAchievements(Game.GameplayTypes.show);
 				break;
 		}
