@@ -27,10 +27,10 @@ public class Barrel : MonoBehaviour {
 		
 		// With y flattened the parent turns only about the vertical axis, facing away from the
 		// player.
-		DALTETECVector3 tmp = transform.parent.position - playerPos;
-		tmp.y = 0;
-		tmp.Normalize();
-		transform.parent.transform.LookAt(transform.parent.position+tmp*10);
+		DALTETECVector3 awayFromPlayer = transform.parent.position - playerPos;
+		awayFromPlayer.y = 0;
+		awayFromPlayer.Normalize();
+		transform.parent.transform.LookAt(transform.parent.position+awayFromPlayer*10);
 		HorseEventingSounds.Instance.PlayBarrelSound();
 		HorseEventingSounds.Instance.PlayBadApplauseSound();
 		

@@ -134,36 +134,36 @@ public class CalfController : MonoBehaviour{
 			HorseEventingSounds.Instance.PlayCalfSound();
 		
 		
-		DALTETECVector3  p1 = ObstaclesManagerScript.GetCurrentObstacle().transform.position;
-		DALTETECVector3  dirToObstacle = p1 - (DALTETECVector3)transform.position;
-		float d2 = dirToObstacle.magnitude;
+		DALTETECVector3  obstaclePosition = ObstaclesManagerScript.GetCurrentObstacle().transform.position;
+		DALTETECVector3  dirToObstacle = obstaclePosition - (DALTETECVector3)transform.position;
+		float obstacleDistance = dirToObstacle.magnitude;
 		dirToObstacle.Normalize();
 		
 		float angle = DALTETECVector3.Angle(dirToObstacle, finalDirection);
-		print("ANGLE" + angle + "DIST" + d2);
+		print("ANGLE" + angle + "DIST" + obstacleDistance);
 		// When the calf is already within 35 degrees of the obstacle and less than 7.5 units from
 		// it, it heads straight there.
-		if(angle < 35 && d2 < 7.5f) {
+		if(angle < 35 && obstacleDistance < 7.5f) {
 			print("GOES DIRECT");
 			finalDirection = dirToObstacle;
 			
 		}else{
 		
-			DALTETECVector3  tmpSide = DALTETECVector3.Cross(finalDirection, dirToObstacle);
+			DALTETECVector3  turnAxis = DALTETECVector3.Cross(finalDirection, dirToObstacle);
 			
 			// Turns only part of the way toward the obstacle: 35% for a player push and 15% for an
 			// automatic push. For a 60-degree gap that is 21 or 9 degrees.
-			float rotationDegrees = 0.35f;
+			float turnFraction = 0.35f;
 			
 			if(!isPlayerPush)
-				rotationDegrees = 0.15f;
+				turnFraction = 0.15f;
 			
 			// If the two directions are parallel the cross product is near zero and gives no
 			// usable axis, so the direction is left as it is.
-			if(tmpSide.sqrMagnitude > DALTETECMath.SqrEpsilon) {
-				DALTETECQuaternion frameQuaternion = DALTETECQuaternion.AngleAxis(angle * rotationDegrees, tmpSide);
+			if(turnAxis.sqrMagnitude > DALTETECMath.SqrEpsilon) {
+				DALTETECQuaternion turnRotation = DALTETECQuaternion.AngleAxis(angle * turnFraction, turnAxis);
 
-				finalDirection = frameQuaternion * finalDirection;
+				finalDirection = turnRotation * finalDirection;
 			}
 			
 			finalDirection.Normalize();
@@ -193,8 +193,8 @@ public class CalfController : MonoBehaviour{
 
 
 	void UpdateMovement () {
-	 DALTETECVector3 p1 = player.transform.position;
-	    DALTETECVector3 dir = transform.position - p1;
+	 DALTETECVector3 playerPosition = player.transform.position;
+	    DALTETECVector3 dir = transform.position - playerPosition;
 		float dist = dir.magnitude;
 		
 		
@@ -204,14 +204,14 @@ public class CalfController : MonoBehaviour{
 			Push(false);
 		
 		
-		float timer = 3.8f;
+		float pushDuration = 3.8f;
 		if(!isPlayerPush)
-			timer = 1.5f;
+			pushDuration = 1.5f;
 		
 		// A push lasts 3.8 s if the player made it and 1.5 s if it was automatic. After that the
 		// calf eases toward a stop.
-		if(lastPushTime > -1 && TimeManager.Instance.MasterSource.TotalTime - lastPushTime > timer){
-			targetSpeed = 00.0f;
+		if(lastPushTime > -1 && TimeManager.Instance.MasterSource.TotalTime - lastPushTime > pushDuration){
+			targetSpeed = 0.0f;
 			speedSmoothing = 0.6f;
 			lastPushTime = -1;
 		}
@@ -233,14 +233,14 @@ public class CalfController : MonoBehaviour{
 		
 		
 		
-		DALTETECVector3 velocity = DALTETECVector3.Cross(moveDirection, targetDirection);
+		DALTETECVector3 turnAxis = DALTETECVector3.Cross(moveDirection, targetDirection);
 		
 		// Heading turns at up to 110 degrees per second and never turns past targetDirection.
-		float angularSpeed = 110.0f * TimeManager.Instance.MasterSource.DeltaTime;
+		float turnStep = 110.0f * TimeManager.Instance.MasterSource.DeltaTime;
 		
-		if(velocity.sqrMagnitude > DALTETECMath.Epsilon) {
-			DALTETECQuaternion frameQuaternion = DALTETECQuaternion.AngleAxis(DALTETECMath.Min(angularSpeed,DALTETECVector3.Angle(moveDirection,targetDirection)), velocity);
-			moveDirection = frameQuaternion * moveDirection;
+		if(turnAxis.sqrMagnitude > DALTETECMath.Epsilon) {
+			DALTETECQuaternion turnRotation = DALTETECQuaternion.AngleAxis(DALTETECMath.Min(turnStep,DALTETECVector3.Angle(moveDirection,targetDirection)), turnAxis);
+			moveDirection = turnRotation * moveDirection;
 			
 		}else 
 			rotVel = 0;

@@ -125,7 +125,7 @@ public class HorseEventingSounds : MonoBehaviour
 		SoundsManager.Instance.PlaySource(rewardLoopSource);
 	}
 	
-	public void StopRewardPrice()
+	public void StopRewardPrize()
 	{
 		rewardLoopSource.Stop();
 	}

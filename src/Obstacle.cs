@@ -20,9 +20,9 @@ public class Obstacle : MonoBehaviour, System.IComparable
 	
     public int CompareTo(object obj)
     {
-        // Throws if obj is not an Obstacle; a null obj fails at e.ID.
-        Obstacle e = (Obstacle)obj;
-        return ID.CompareTo(e.ID);        
+        // Throws if obj is not an Obstacle; a null obj fails at other.ID.
+        Obstacle other = (Obstacle)obj;
+        return ID.CompareTo(other.ID);        
     }
 		
 	// Update is called once per frame

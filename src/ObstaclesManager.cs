@@ -62,9 +62,7 @@ public class ObstaclesManager : MonoBehaviour {
 		// Setup transform of the current flag
 		this.ConeRef.transform.position 	 	= currentObstacle.transform.position;
 		
-		GameObject g = GameObject.FindWithTag("MainCamera");
-		
-		this.thirdPersonCamera 					= g.GetComponent<ThirdPersonCameraNew>();
+		this.thirdPersonCamera 					= GameObject.FindWithTag("MainCamera").GetComponent<ThirdPersonCameraNew>();
 		
 		print ("START OM");
 		
@@ -99,27 +97,27 @@ public class ObstaclesManager : MonoBehaviour {
 		forw.y = 0;
 		
 		float sign_dir;
-		float dist;
+		float coneAngle;
 		
 		// The sign of the cross product's y tells which side of the camera's flattened forward the
 		// cone lies on.
 		sign_dir 	= DALTETECMath.Sign(DALTETECVector3.Cross(forw, camToObstacle).y);
-		dist 		= DALTETECVector3.Angle(camToObstacle, forw);
+		coneAngle 		= DALTETECVector3.Angle(camToObstacle, forw);
 					
 		// Horizontal half field of view in degrees: half the vertical fov widened by the aspect
 		// ratio, e.g. 60 fov at 16:9 gives about 45.7.
-		float angle_ = (DALTETECMath.Atan(DALTETECMath.Tan(0.5f * cam.fov * DALTETECMath.ToRadians) * ((float)Screen.width / Screen.height))) * DALTETECMath.ToDegrees;
+		float halfFov = (DALTETECMath.Atan(DALTETECMath.Tan(0.5f * cam.fov * DALTETECMath.ToRadians) * ((float)Screen.width / Screen.height))) * DALTETECMath.ToDegrees;
 		// Positive means the cone is to the right, matching coneHidden 1 below.
-		dist *= sign_dir;
+		coneAngle *= sign_dir;
 		
 		this.coneHidden			= 0;
 		// The cone must be past the edge of view by this factor before an arrow appears, e.g.
 		// about 51 degrees for a 45.7 half-angle.
 		const float collisionSens 	= 1.12f;  		// 12% more than fov is where we have collision
 		
-		if(DALTETECMath.Abs(dist) > angle_ * collisionSens && gGame.GetGameplay()._isInRace)
+		if(DALTETECMath.Abs(coneAngle) > halfFov * collisionSens && gGame.GetGameplay()._isInRace)
 		{
-			if(dist > 0)
+			if(coneAngle > 0)
 			{
 				this.coneHidden		= 1;
 			}else{

@@ -573,7 +573,7 @@ public class OffgameStates
 	}
 	public void RewardPrizeTWC(object v)
 	{
-		HorseEventingSounds.Instance.StopRewardPrice();
+		HorseEventingSounds.Instance.StopRewardPrize();
 
 		rewCurrentAchiev = rewAchiev1;
 		rewCurrentPrize = rewAchievPrize1;
@@ -680,7 +680,7 @@ public class OffgameStates
 	}
 	public void RewardAchievPrizeTWC(object v)
 	{
-		if (rewCurrentPrize > 0) HorseEventingSounds.Instance.StopRewardPrice();
+		if (rewCurrentPrize > 0) HorseEventingSounds.Instance.StopRewardPrize();
 
 		// Runs the mission animation a second time for rewAchiev2. After that one finishes, the
 		// chain stops.
@@ -1121,7 +1121,7 @@ public class OffgameStates
 	
 	public void OnRewardPageExit (UIController self, float time)
 	{
-		HorseEventingSounds.Instance.StopRewardPrice();
+		HorseEventingSounds.Instance.StopRewardPrize();
 		HorseEventingSounds.Instance.StopRewardXpBar();
 
 		rewBg.Destroy();

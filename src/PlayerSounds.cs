@@ -33,8 +33,7 @@ public class PlayerSounds : MonoBehaviour {
 	protected float lastVoiceTime = -1.9f;
 
 	void Awake(){
-		GameObject gDummy = GameObject.Find("Game");
-		gGame = (Game) gDummy.GetComponent("Game");
+		gGame = (Game) GameObject.Find("Game").GetComponent("Game");
 		
 		// The three looping sources start playing at once and are never stopped here; they are
 		// heard or silenced only by changing their volume.
@@ -224,10 +223,10 @@ public class PlayerSounds : MonoBehaviour {
 				}
 				SoundsManager.Instance.PlaySource(actionSource);
 				
-				// Faster movement means shorter gaps. At speed 4, n = 1 + 8*0.25 = 3 s, so the gap
-				// is 3 to 4.8 s. At speed 12 or more, n = 1.25, so the gap is 1.25 to 2 s.
-				float n = 1 + DALTETEC.Math.DALTETECMath.Max(1, 12 - movementSpeed) * 0.25f;
-				nextBreathSoundTime = time + Random.Range(n, n*1.6f);
+				// Faster movement means shorter gaps. At speed 4, minGap = 1 + 8*0.25 = 3 s, so the
+				// gap is 3 to 4.8 s. At speed 12 or more, minGap = 1.25, so the gap is 1.25 to 2 s.
+				float minGap = 1 + DALTETEC.Math.DALTETECMath.Max(1, 12 - movementSpeed) * 0.25f;
+				nextBreathSoundTime = time + Random.Range(minGap, minGap*1.6f);
 			}
 		}
 	}

@@ -86,17 +86,17 @@ public class ThirdPersonCamera : MonoBehaviour
             targetDistance *= 1.5f;
         }
 
-        float tactor;
+        float factor;
         if (distance < targetDistance)
         {
-            tactor = 0.25f;//high
+            factor = 0.25f;//high
         }
         else//adjusting the distance when car goes behind the camera
         {
-            tactor = 0.4f;//this is when car goes forward
+            factor = 0.4f;//this is when car goes forward
         }
         // Growing the distance is slower (0.25) than shrinking it (0.4).
-        distance = Mathf.Lerp(distance, targetDistance, tactor * dt);
+        distance = Mathf.Lerp(distance, targetDistance, factor * dt);
 
         DALTETECVector3 position = target.position - camDir * distance;
 

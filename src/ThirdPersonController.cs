@@ -51,8 +51,7 @@ public class ThirdPersonController : MonoBehaviour {
 	}
 
 	void Start () {
-		GameObject gDummy = GameObject.Find("Game");
-		gGame = (Game) gDummy.GetComponent("Game");
+		gGame = (Game) GameObject.Find("Game").GetComponent("Game");
 
 		controller = GetComponent<CharacterController>();
 		ObstaclesManagerScript = gGame.GetObstaclesManager();
@@ -243,7 +242,6 @@ public class ThirdPersonController : MonoBehaviour {
 		
 		float v = UnityEngine.Input.GetAxisRaw("Vertical");
 		float h = UnityEngine.Input.GetAxisRaw("Horizontal");
-		float time = MasterSource.TotalTime;
 		float deltaTime = MasterSource.DeltaTime;
 
 		DALTETEC.Math.DALTETECVector3 forward;
@@ -256,7 +254,7 @@ public class ThirdPersonController : MonoBehaviour {
 		
 		// This is forward rotated 90° in the ground plane; its y component is dropped.
 		DALTETEC.Math.DALTETECVector3 right = new DALTETEC.Math.DALTETECVector3(forward.z, 0, -forward.x);
-		DALTETEC.Math.DALTETECVector3 targetDirection = new DALTETEC.Math.DALTETECVector3(0,0,0);
+		DALTETEC.Math.DALTETECVector3 steerDirection = new DALTETEC.Math.DALTETECVector3(0,0,0);
 
 		targetSpeed =0;
 		speedSmoothing = baseSpeedSmoothing;
@@ -330,38 +328,38 @@ public class ThirdPersonController : MonoBehaviour {
 				v = 1;
 			}
 		}
-		targetDirection = moveDirection + h * right  ;
-		targetDirection.Normalize();
+		steerDirection = moveDirection + h * right  ;
+		steerDirection.Normalize();
 		
-		float _angularSpeed, a;
+		float turnStep, turnRate;
 		
 		if(cameraSpace){
 			// Turning slows slightly with speed: at speed 12, 50 - 1.8 = 48.2 degrees per second.
-			a =  (50-moveSpeed*0.15f);
-			_angularSpeed = a * deltaTime;
+			turnRate =  (50-moveSpeed*0.15f);
+			turnStep = turnRate * deltaTime;
 		}else{	
-			a = 95 ;
-			_angularSpeed = a  * deltaTime;
+			turnRate = 95 ;
+			turnStep = turnRate  * deltaTime;
 		}
 		
 		//perpendicular
-		DALTETEC.Math.DALTETECVector3 perp = DALTETEC.Math.DALTETECVector3.Cross(moveDirection, targetDirection);
+		DALTETEC.Math.DALTETECVector3 perp = DALTETEC.Math.DALTETECVector3.Cross(moveDirection, steerDirection);
 		
 		// Near-parallel directions give no usable rotation axis, so the horse does not turn then.
 		if(perp.sqrMagnitude > DALTETEC.Math.DALTETECMath.SqrEpsilon){
-				rotVel = _angularSpeed  * DALTETEC.Math.DALTETECMath.Sign(perp.y) / TimeManager.Instance.MasterSource.DeltaTime;
+				rotVel = turnStep  * DALTETEC.Math.DALTETECMath.Sign(perp.y) / TimeManager.Instance.MasterSource.DeltaTime;
 			DALTETEC.Math.DALTETECQuaternion rotation = DALTETEC.Math.DALTETECQuaternion.AngleAxis(
-				DALTETEC.Math.DALTETECMath.Min( _angularSpeed , 
-				DALTETEC.Math.DALTETECVector3.Angle(moveDirection, targetDirection)), perp);
+				DALTETEC.Math.DALTETECMath.Min( turnStep , 
+				DALTETEC.Math.DALTETECVector3.Angle(moveDirection, steerDirection)), perp);
 			moveDirection = rotation * moveDirection;
 		}else{
 			rotVel = 0;
 		}
 		
-		float ddd = speedSmoothing * deltaTime;
+		float dSmooth = speedSmoothing * deltaTime;
 		// This is exponential approach, not a fixed step. With smoothing 0.26 at 60 fps, each
 		// frame covers about 0.4% of the gap.
-		moveSpeed = Mathf.Lerp (moveSpeed, targetSpeed, ddd);
+		moveSpeed = Mathf.Lerp (moveSpeed, targetSpeed, dSmooth);
 		
 		// Speed snaps to zero once it is below 0.2 with no forward input.
 		if(v ==0 && Mathf.Abs(moveSpeed)<0.2f){
@@ -371,28 +369,28 @@ public class ThirdPersonController : MonoBehaviour {
 		inclination = Mathf.Clamp(inclination + h*deltaTime*7.0f, -maxInclination, maxInclination);
 		
 		// calculate head inclination
-		float headReturnSpeed = 9f;
+		float headLeanSpeed = 9f;
 		
 		// soll die 0 ueberschreiten
 		if(headInclination*h<0){
-			headReturnSpeed = 11f;
+			headLeanSpeed = 11f;
 		}		
 		
-			headInclination = Mathf.Clamp(headInclination + h*deltaTime*headReturnSpeed,-headMaxInclination,headMaxInclination);
+			headInclination = Mathf.Clamp(headInclination + h*deltaTime*headLeanSpeed,-headMaxInclination,headMaxInclination);
 		
-		float r = 0.1f;
+		float leanSpeedLoss = 0.1f;
 		if(speedSmoothing == fastSpeedSmoothing)
 		{
-			r = 1.05f;
+			leanSpeedLoss = 1.05f;
 		}
 		
 		moveDirection.y = 0;
 		moveDirection.Normalize();
 		
 		if(Mathf.Abs(moveSpeed)>0){
-			// Leaning costs speed. At full lean of 19 with r = 0.1, the horse loses 1.9 units per
-			// second; on fast smoothing it loses about 20.
-			moveSpeed = moveSpeed - deltaTime*Mathf.Abs(inclination)*r;
+			// Leaning costs speed. At full lean of 19 with leanSpeedLoss = 0.1, the horse loses 1.9
+			// units per second; on fast smoothing it loses about 20.
+			moveSpeed = moveSpeed - deltaTime*Mathf.Abs(inclination)*leanSpeedLoss;
 			if(Mathf.Abs(moveSpeed) > 1.2f)
 			{
 				hasMoved = true;
@@ -427,18 +425,18 @@ public class ThirdPersonController : MonoBehaviour {
 			}
 		}
 		
-		float rrotate;
+		float roll;
 		if(cameraSpace){
-			rrotate = inclination * 0.5f;
+			roll = inclination * 0.5f;
 		}else{
-			rrotate = inclination;
+			roll = inclination;
 		}
 		// The body is rolled by the lean; at 0.5 in camera space.
-		DALTETEC.Math.DALTETECQuaternion qq = DALTETEC.Math.DALTETECQuaternion.AngleAxis(-rrotate, DALTETEC.Math.DALTETECVector3.forward);
-		transform.rotation = DALTETEC.Math.DALTETECMatrix4x4.LookAt(DALTETEC.Math.DALTETECVector3.zero, moveDirection, DALTETEC.Math.DALTETECVector3.up).rotation * qq;
+		DALTETEC.Math.DALTETECQuaternion rollRotation = DALTETEC.Math.DALTETECQuaternion.AngleAxis(-roll, DALTETEC.Math.DALTETECVector3.forward);
+		transform.rotation = DALTETEC.Math.DALTETECMatrix4x4.LookAt(DALTETEC.Math.DALTETECVector3.zero, moveDirection, DALTETEC.Math.DALTETECVector3.up).rotation * rollRotation;
 		
 		// The shadow gets the inverse roll so it stays flat.
-		shadow.localRotation = qq.inverse;
+		shadow.localRotation = rollRotation.inverse;
 	}
 	
 	public void SetShowDirection(DALTETEC.Math.DALTETECVector3 newDirection)
@@ -462,7 +460,6 @@ public class ThirdPersonController : MonoBehaviour {
 	private void UpdateShowMovement()
 	{
 		float dSmooth = speedSmoothing * TimeManager.Instance.MasterSource.DeltaTime;
-		float time = MasterSource.TotalTime;
 		float deltaTime = MasterSource.DeltaTime;
 		moveSpeed = Mathf.Lerp(moveSpeed, targetSpeed, dSmooth);
 		if(targetSpeed == 0 && moveSpeed <= 0.2f)
@@ -471,12 +468,12 @@ public class ThirdPersonController : MonoBehaviour {
 		}
 
 		DALTETEC.Math.DALTETECVector3 perp = DALTETEC.Math.DALTETECVector3.Cross(moveDirection, targetDirection);
-		float _angularSpeed = 13 * deltaTime;
+		float turnStep = 13 * deltaTime;
 		
 		if(perp.sqrMagnitude > DALTETEC.Math.DALTETECMath.Epsilon)
 		{
 			DALTETEC.Math.DALTETECQuaternion prot = DALTETEC.Math.DALTETECQuaternion.AngleAxis(
-				DALTETEC.Math.DALTETECMath.Min( _angularSpeed , DALTETEC.Math.DALTETECVector3.Angle(moveDirection, targetDirection)), perp);
+				DALTETEC.Math.DALTETECMath.Min( turnStep , DALTETEC.Math.DALTETECVector3.Angle(moveDirection, targetDirection)), perp);
 			moveDirection = prot * moveDirection;
 		}
 		
