@@ -126,8 +126,7 @@ public static class BarrelLevel
 		Levels.Rig(model, "calf_body",
 			"calf_:ROOT/calf_:tail_j_1",
 			"calf_:ROOT/calf_:spine_j_2/calf_:spine_j_3/calf_:spine_j_4/calf_:head_j_1");
-		Animation animation = model.AddComponent<Animation>();
-		Levels.Loops(animation, "idle", "walk", "trot");
+		Levels.Loops(model.AddComponent<Animation>(), "idle", "walk", "trot");
 		calf.AddComponent<CalfController>();
 		calf.AddComponent<CalfAnimationController>();
 	}

@@ -121,8 +121,7 @@ public static class StableLevel
 
 		GameObject cameraObject = Levels.Node("MainCamera", null, cameraPlaces[0]);
 		cameraObject.tag = "MainCamera";
-		Camera camera = cameraObject.AddComponent<Camera>();
-		camera.fov = 60f;
+		cameraObject.AddComponent<Camera>().fov = 60f;
 		StableCamera stableCamera = cameraObject.AddComponent<StableCamera>();
 		stableCamera.target = player.transform;
 		stableCamera.offsetList = new StableCamera.CameraOffset[3];

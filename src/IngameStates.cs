@@ -42,7 +42,7 @@ public class IngameStates
         timer.Font = UIManager.Instance.GetFont("yikes_big_font");
         timer.Position = new Vector2(532, 6);
         timer.Transform = DALTETECMatrix4x4.TRS(DALTETECVector3.zero, DALTETECQuaternion.identity, new DALTETECVector3(0.95f, 0.95f, 1));
-        timer.Text = StringUtils.MillisecondsToTime(0, false);
+        timer.Text = StringUtils.SecondsToTime(0, false);
 
         // Shows place the message near the top of the screen and races lower down.
         if(GameInterface.Instance.GameplayType == (int)Game.GameplayTypes.show)
@@ -89,7 +89,7 @@ public class IngameStates
         // timer can be null outside an event page, so time updates are ignored there.
         if (timer != null)
         {
-            string text = StringUtils.MillisecondsToTime(newTime, false);
+            string text = StringUtils.SecondsToTime(newTime, false);
             timer.Text = text;
         }
     }

@@ -970,8 +970,8 @@ public class InterfaceController : DALTETEC.UI.UIController
 				// barrel_times and calf_times hold seconds, indexed by difficulty and then by
 				// medal (0 is silver, 1 is gold). show_times is printed as a plain number of
 				// movements.
-				request_silver = DALTETEC.Core.StringUtils.MillisecondsToTime(GameInterface.Instance.barrel_times[GameInterface.Instance.Difficulty][0],false);
-				request_gold = DALTETEC.Core.StringUtils.MillisecondsToTime(GameInterface.Instance.barrel_times[GameInterface.Instance.Difficulty][1],false);
+				request_silver = DALTETEC.Core.StringUtils.SecondsToTime(GameInterface.Instance.barrel_times[GameInterface.Instance.Difficulty][0],false);
+				request_gold = DALTETEC.Core.StringUtils.SecondsToTime(GameInterface.Instance.barrel_times[GameInterface.Instance.Difficulty][1],false);
 				medal=GameInterface.Instance.barrelMedals[GameInterface.Instance.Difficulty];
 				// Timed events hide the "movements" labels but keep the clock icon visible. The
 				// show event does the reverse.
@@ -981,8 +981,8 @@ public class InterfaceController : DALTETEC.UI.UIController
 				break;
 			case (int)Game.GameplayTypes.calf: current_event_short = "{calf_cutting_short} -"; 
 				request_bronze = "{finish_the_race}";
-				request_silver = DALTETEC.Core.StringUtils.MillisecondsToTime(GameInterface.Instance.calf_times[GameInterface.Instance.Difficulty][0],false);
-				request_gold = DALTETEC.Core.StringUtils.MillisecondsToTime(GameInterface.Instance.calf_times[GameInterface.Instance.Difficulty][1],false);
+				request_silver = DALTETEC.Core.StringUtils.SecondsToTime(GameInterface.Instance.calf_times[GameInterface.Instance.Difficulty][0],false);
+				request_gold = DALTETEC.Core.StringUtils.SecondsToTime(GameInterface.Instance.calf_times[GameInterface.Instance.Difficulty][1],false);
 				medal=GameInterface.Instance.calfMedals[GameInterface.Instance.Difficulty];
 				textsAndImage.Add("movements_text_silver", new Popup.ItemDesc(false, string.Empty));
 				textsAndImage.Add("movements_text_gold", new Popup.ItemDesc(false, string.Empty));

@@ -805,10 +805,10 @@ public class OffgameStates
 		switch(nGameplayType)
 		{
 			case (int)Game.GameplayTypes.barrel:		rewBg.AddElement("title1", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.442f, 0.113f, 0.2671f, 0.0583333f), "{barrel_racing_short} -"));
-				rewTime.AddElement("time", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.658f, 0.331f, 0.1f, 0.05208f), StringUtils.MillisecondsToTime(fGameTime, false)));
+				rewTime.AddElement("time", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.658f, 0.331f, 0.1f, 0.05208f), StringUtils.SecondsToTime(fGameTime, false)));
 				rewTime.AddElement("time_icon", UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_tmeicon", 0.530f+fXoffset, 0.333f)); break;
 			case (int)Game.GameplayTypes.calf:		rewBg.AddElement("title1", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.442f, 0.113f, 0.2671f, 0.0583333f), "{calf_cutting_short} -"));
-				rewTime.AddElement("time", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.658f, 0.331f, 0.1f, 0.05208f), StringUtils.MillisecondsToTime(fGameTime, false)));
+				rewTime.AddElement("time", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.658f, 0.331f, 0.1f, 0.05208f), StringUtils.SecondsToTime(fGameTime, false)));
 				rewTime.AddElement("time_icon", UIHelper.Instance.CreateOverlay("Offgame_atlas", "h_tmeicon", 0.530f+fXoffset, 0.333f)); break;
 			case (int)Game.GameplayTypes.show:		rewBg.AddElement("title1", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.442f, 0.113f, 0.2671f, 0.0583333f), "{horse_showmanship_short} -"));
 				rewTime.AddElement("moves", UIHelper.Instance.CreateText("yikes_medium_font", BitmapFontText.TextAlign.MiddleRight, new UIRect(0.656f, 0.331f, 0.1f, 0.05208f), nDanceMovements.ToString()));

@@ -2318,7 +2318,7 @@ public class StableStates
                     // The position is saved before setting Text and written back afterwards, so a
                     // change in text width cannot move the countdown off its slot.
                     Vector2 position = kvp.Value.Position;
-                    kvp.Value.Text = StringUtils.MillisecondsToTime(
+                    kvp.Value.Text = StringUtils.SecondsToTime(
                         itemInstance.lockDuration - timePassed, false);
                     kvp.Value.Position = position;
                 }

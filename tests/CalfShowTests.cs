@@ -32,7 +32,7 @@ public class CalfShowTests
 			game.Run("key up 0.5", "key x", "wait 0.5");
 	}
 
-	static Game Event { get { return GameObject.Find("Game").GetComponent<Game>(); } }
+	static Game EventGame { get { return GameObject.Find("Game").GetComponent<Game>(); } }
 
 	[Theory]
 	[InlineData(0, 4, 20)]
@@ -42,9 +42,9 @@ public class CalfShowTests
 		using (Session game = Rider("XpLevel", 3)) {
 			Start(game, 0.502f, 0.597f + 0.1f * difficulty);
 			Herd(game, pushes);
-			Assert.Equal(cones, Event.GetObstaclesManager().currentObstacleId);
+			Assert.Equal(cones, EventGame.GetObstaclesManager().currentObstacleId);
 			Assert.True(game.Shows("/ " + cones));
-			Assert.Equal(0, Event.GetGameplay().barrelsHit);
+			Assert.Equal(0, EventGame.GetGameplay().barrelsHit);
 			game.Run("wait 7");
 			Assert.Equal(InterfaceController.RewardPage, InterfaceController.Instance.State);
 			Assert.True(game.Shows("Calf -"));
@@ -86,13 +86,13 @@ public class CalfShowTests
 	{
 		using (Session game = Rider()) {
 			Start(game, 0.835f, 0.597f);
-			Vector3 start = Event.GetPlayer().transform.position;
+			Vector3 start = EventGame.GetPlayer().transform.position;
 			Dance(game, 106f, arrow => arrow);
-			Assert.NotEqual(start, Event.GetPlayer().transform.position);
+			Assert.NotEqual(start, EventGame.GetPlayer().transform.position);
 			int moves = RewardParameters.Instance.DanceMoves;
 			Assert.True(moves >= 5);
-			Assert.Equal(0, Event.GetGameplay().arrowMistakes);
-			Assert.True(Event.GetGameplay().showEnded);
+			Assert.Equal(0, EventGame.GetGameplay().arrowMistakes);
+			Assert.True(EventGame.GetGameplay().showEnded);
 			game.Run("wait 9");
 			Assert.Equal(InterfaceController.RewardPage, InterfaceController.Instance.State);
 			Assert.Equal(2, GameInterface.Instance.showMedals[0]);
@@ -117,12 +117,12 @@ public class CalfShowTests
 			}
 			string[] other = { "left", "right", "up", "down" };
 			Dance(game, 8f, arrow => first == "early" ? arrow : first == "other" ? other[(Array.IndexOf(other, arrow) + 1) % 4] : null, 1);
-			Assert.Equal(atOnce, Event.GetGameplay().arrowMistakes);
+			Assert.Equal(atOnce, EventGame.GetGameplay().arrowMistakes);
 			// Past the first arrow, till the first group's last one is answered.
 			game.Run("wait 0.5");
 			Dance(game, 4f, arrow => arrow);
 			Assert.Equal(moves, RewardParameters.Instance.DanceMoves);
-			Assert.Equal(mistakes, Event.GetGameplay().arrowMistakes);
+			Assert.Equal(mistakes, EventGame.GetGameplay().arrowMistakes);
 			Assert.Equal(mistakes == 1 ? GameInterface.Achievement.state.failed : GameInterface.Achievement.state.none,
 				GameInterface.Instance.achievementsList[13].currentState);
 		}
@@ -135,7 +135,7 @@ public class CalfShowTests
 	{
 		using (Session game = Rider()) {
 			Start(game, 0.502f, 0.597f);
-			Transform calf = Event.GetCalf().transform;
+			Transform calf = EventGame.GetCalf().transform;
 			calf.position = new Vector3(-38f + distance, 0f, -25f);
 			game.Run("key x", "wait 1");
 			Assert.Equal(moves, calf.position.x > -38f + distance + 0.5f);
@@ -149,7 +149,7 @@ public class CalfShowTests
 			Start(game, 0.502f, 0.597f);
 			GameObject.Find("barrel_0").transform.position = new Vector3(-29f, 0f, -25f);
 			game.Run("key x", "wait 1.5");
-			Assert.Equal(1, Event.GetGameplay().barrelsHit);
+			Assert.Equal(1, EventGame.GetGameplay().barrelsHit);
 			Assert.True(game.Shows("Barrel hit!"));
 			Assert.Equal(GameInterface.Achievement.state.failed, GameInterface.Instance.achievementsList[6].currentState);
 			Assert.Equal(GameInterface.Achievement.state.none, GameInterface.Instance.achievementsList[0].currentState);
@@ -177,7 +177,7 @@ public class CalfShowTests
 			game.Run("key 5", "key 6", "key 1");
 			Assert.Equal(1f, TimeManager.Instance.MasterSource.TimeMultiplier);
 			Start(game, 0.835f, 0.597f);
-			Transform camera = Camera.main.transform, rider = Event.GetPlayer().transform;
+			Transform camera = Camera.main.transform, rider = EventGame.GetPlayer().transform;
 			// The show camera looks from the rider's front left (z 4), 5 puts it behind, 6 swings it to z 2.2.
 			Assert.InRange(rider.InverseTransformPoint(camera.position).z, 3.5f, 4.5f);
 			game.Run("key 5");

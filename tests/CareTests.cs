@@ -21,7 +21,7 @@ public class CareTests
 		return GameInterface.Instance.GetItemByName(name);
 	}
 
-	static Animation Horse()
+	static Animation HorseAnimation()
 	{
 		return GameObject.Find("World/Player/PlayerBase/horse").animation;
 	}
@@ -116,14 +116,14 @@ public class CareTests
 			Transform bucket = GameObject.Find("bucket").transform;
 			game.Run(Care, "wait 1", FeedTab, "move " + FeedCell[1], "down", Body, "up");
 			Assert.Equal(0f, bucket.position.y);
-			Assert.True(Horse().IsPlaying("stableBucketStart"));
+			Assert.True(HorseAnimation().IsPlaying("stableBucketStart"));
 			Assert.Equal(61f, GameInterface.Instance.MoodLevel, 0);
 			Assert.Equal("bucket_apple", PlayerPrefs.GetString("bucket_bucket_assets"));
 			game.Run("wait 2");
-			Assert.True(Horse().IsPlaying("stableBucketLoop"));
+			Assert.True(HorseAnimation().IsPlaying("stableBucketLoop"));
 			game.Run("wait 3");
 			Assert.Equal(-10f, bucket.position.y);
-			Assert.True(Horse().IsPlaying("stableIdle"));
+			Assert.True(HorseAnimation().IsPlaying("stableIdle"));
 		}
 	}
 
@@ -175,7 +175,7 @@ public class CareTests
 		using (Session game = new Session("TutorialStep", -1, "MoodLevel", 55f, "LastTimePlayed", MinutesAgo(60))) {
 			float mood = 55f - 60f * 0.131f * 0.675f;
 			Assert.InRange(GameInterface.Instance.MoodLevel, mood - 0.1f, mood + 0.01f);
-			Assert.True(Horse().IsPlaying("idleSad"));
+			Assert.True(HorseAnimation().IsPlaying("idleSad"));
 			Rect full = UIManager.Instance.GetOverlayRect("Offgame_atlas", "h_happybar");
 			string bar = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.000} 0.027  Offgame_atlas/h_happybar", Mathf.Floor(mood / 100f * full.width) / 640f);
 			Assert.Contains(game.Screen(), line => line.EndsWith(bar));
@@ -183,7 +183,7 @@ public class CareTests
 			PlayerPrefs.SetFloat("MoodLevel", 70f);
 			game.Run("wait 5.5");
 			Assert.Equal(70f, GameInterface.Instance.MoodLevel, 1);
-			Assert.True(Horse().IsPlaying("stableIdle"));
+			Assert.True(HorseAnimation().IsPlaying("stableIdle"));
 		}
 	}
 

@@ -207,8 +207,7 @@ namespace UnityEngine {
 				Geometry.Shape me = ShapeAt(pos);
 				Vector3 middle = (me.a + me.b) * 0.5f;
 				Vector3 point = Geometry.ClosestPoint(blocker.WorldShape(), middle);
-				Vector3 normal = Geometry.ClosestOnSegment(me.a, me.b, point);
-				normal = (normal - point).normalized;
+				Vector3 normal = (Geometry.ClosestOnSegment(me.a, me.b, point) - point).normalized;
 				if (normal == Vector3.zero)
 					normal = -remaining.normalized;
 				flags |= normal.y > 0.7f ? CollisionFlags.Below : (normal.y < -0.7f ? CollisionFlags.Above : CollisionFlags.Sides);

@@ -6,11 +6,11 @@ namespace DALTETEC.Core
 	public static class StringUtils
 	{
 		/// <summary>
-		/// Formats a duration as "mm:ss", or "mm:ss.hh" with hundredths when showHundredths is set.
-		/// Despite the name, every caller passes SECONDS (race clock, medal time tables, item lock
-		/// countdowns). Parts of a second are cut, not rounded; negative values show as 00:00.
+		/// Formats a duration in seconds as "mm:ss", or "mm:ss.hh" with hundredths when
+		/// showHundredths is set: the race clock, medal time tables and item lock countdowns.
+		/// Parts of a second are cut, not rounded; negative values show as 00:00.
 		/// </summary>
-		public static string MillisecondsToTime(double value, bool showHundredths) {
+		public static string SecondsToTime(double value, bool showHundredths) {
 			if (double.IsNaN(value) || value < 0) {
 				value = 0;
 			}

@@ -89,7 +89,7 @@ namespace DALTETEC.UI
 						}
 					}
 					caption.order = last;
-					caption.sub = 1;
+					caption.subOrder = 1;
 					caption.Depth = normal.Depth;
 					caption.layer.OrderChanged();
 					Refresh();

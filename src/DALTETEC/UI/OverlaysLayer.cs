@@ -149,6 +149,6 @@ public class OverlaysLayer : MonoBehaviour {
 		if (a.order != b.order) {
 			return a.order < b.order ? -1 : 1;
 		}
-		return a.sub.CompareTo(b.sub);
+		return a.subOrder.CompareTo(b.subOrder);
 	}
 }

@@ -16,7 +16,7 @@ namespace DALTETEC.UI
 		/// <summary>Creation order; breaks Depth ties, so later elements draw on top.</summary>
 		internal long order;
 		/// <summary>1 for a button caption, which shares its button's order and draws right after it.</summary>
-		internal int sub;
+		internal int subOrder;
 		/// <summary>Pixel offset set by UICollection.SetPosition, added when drawing.</summary>
 		internal Vector2 offset;
 		internal ScissorGroup group;

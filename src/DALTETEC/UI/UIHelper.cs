@@ -68,8 +68,7 @@ public class UIHelper {
 
 	/// <summary>A button of the style filling rect, with a caption (none when empty).</summary>
 	public Button CreateButton(string style, UIRect rect, string caption) {
-		ButtonStyle s = GetStyle(style);
-		return MakeButton(s, rect, rect, caption);
+		return MakeButton(GetStyle(style), rect, rect, caption);
 	}
 
 	/// <summary>A button of the style at (x, y) screen fractions, at the native size of its up sprite.</summary>
