@@ -920,15 +920,15 @@ public class AnimationController : MonoBehaviour {
 		
 		// Dust shows from speed 4.95 upward, except between 0.2 and 0.7 seconds after a jump,
 		// while the horse is in the air.
-		bool _particleActive = speed > gallopSpeed - 1.05f && !(lastJumpTime > -1.0f  && (TimeManager.Instance.MasterSource.TotalTime - lastJumpTime) > 0.2f &&  (TimeManager.Instance.MasterSource.TotalTime - lastJumpTime) < 0.7f);
+		bool dustWanted = speed > gallopSpeed - 1.05f && !(lastJumpTime > -1.0f  && (TimeManager.Instance.MasterSource.TotalTime - lastJumpTime) > 0.2f &&  (TimeManager.Instance.MasterSource.TotalTime - lastJumpTime) < 0.7f);
 		
-		if(particlesActive && !_particleActive)
+		if(particlesActive && !dustWanted)
 		{
 			print("STOP");
 			particlesActive = false;
 			_particleSystem.Stop();
 		}
-		else if(!particlesActive && _particleActive)
+		else if(!particlesActive && dustWanted)
 		{
 			print("PLAY");
 			// Turning dust on after a jump counts as landing and plays the land sound.

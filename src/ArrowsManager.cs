@@ -398,12 +398,12 @@ public class ArrowsManager : MonoBehaviour {
 				if (arrow.status == Arrow.Status.used) {
 					
 					// Left and right arrows get 6 extra pixels before the goal zone.
-					float minGoal = this.minGoal - 6;
+					float zoneStart = minGoal - 6;
 					if (arrow.arrowType != Arrow.ArrowTypes.right && arrow.arrowType != Arrow.ArrowTypes.left ) {
-						minGoal = this.minGoal;
+						zoneStart = minGoal;
 					}
 				
-					if (arrow.overlayRef.ScreenRect.x >= minGoal && arrow.overlayRef.ScreenRect.x <= maxGoal
+					if (arrow.overlayRef.ScreenRect.x >= zoneStart && arrow.overlayRef.ScreenRect.x <= maxGoal
 						) {
 						
 						Color col = new Color(1,1,1,1f);

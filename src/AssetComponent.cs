@@ -130,7 +130,6 @@ public class AssetComponent : MonoBehaviour
 		// The order matters. Textures must exist before regions are cut, and bind poses must be
 		// found before local offsets are computed from them.
 		inInit = true;
-		float lastTime = TimeManager.Instance.MasterSource.TotalTime;
 		InitializeAssets();
 		InitializeTextureCoords();
 		InitializeTextureRefs();
@@ -207,11 +206,11 @@ public class AssetComponent : MonoBehaviour
 			// If dress is equipped
 			if (dress.equipped)
 			{
-				bool isHair = 
+				bool isBoneAttached = 
 					dress.subType == GameInterface.Dresses.HAIR || 
 					dress.subType == GameInterface.Dresses.HATS;
 
-				bool isSocksOrSaddle = 
+				bool isHidablePart = 
 					dress.subType == GameInterface.Dresses.HORSESOCKS || 
 					dress.subType == GameInterface.Dresses.HORSESADDLE;
 
@@ -221,13 +220,13 @@ public class AssetComponent : MonoBehaviour
 				{
 					if (dress.bone.Equals(string.Empty))
 					{
-						isHair = false;
-						isSocksOrSaddle = true;
+						isBoneAttached = false;
+						isHidablePart = true;
 					}
 					else
 					{
-						isHair = true;
-						isSocksOrSaddle = false;
+						isBoneAttached = true;
+						isHidablePart = false;
 					}
 				}
 				
@@ -259,7 +258,7 @@ public class AssetComponent : MonoBehaviour
 				}
 
 				// Attachs assets
-				if (isHair)
+				if (isBoneAttached)
 				{
 					// Rider attachments are placed without copying the source pixels, because
 					// ColorAsset rewrites the whole texture straight after. An empty model name
@@ -278,7 +277,7 @@ public class AssetComponent : MonoBehaviour
 						PlaceAsset (dress.bone, dress.model, true);
 
 				}
-				else if (isSocksOrSaddle)
+				else if (isHidablePart)
 				{
 					string[] parts = objName.Split( '_' );
 					// An id with no underscore is treated as a group name and hidden.

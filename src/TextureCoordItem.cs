@@ -6,9 +6,9 @@ using UnityEngine;
 public struct IntPair{
     public int x;
     public int y;
-    public IntPair(int p1, int p2){
-        x = p1;
-        y = p2;
+    public IntPair(int x, int y){
+        this.x = x;
+        this.y = y;
     }
 }
 
