@@ -507,7 +507,7 @@ public class OffgameStates
 	public void RewardLevelUpTWU(object v)
 	{
 		UIElement eTmp = rewXp.GetElement("levelup");
-		eTmp.Transform = Overlay.ScaleAroundPivot((Vector2)(Vector3)v, eTmp.ScreenRect.center);
+		eTmp.Transform = Overlay.ScaleAroundPivot((Vector3)v, eTmp.ScreenRect.center);
 	}
 	public void RewardLevelUpTWC(object v)
 	{
@@ -591,7 +591,7 @@ public class OffgameStates
 	public void RewardHappyTWU(object v)
 	{
 		UIElement eTmp = rewCoins.GetElement("happy");
-		eTmp.Transform = Overlay.ScaleAroundPivot((Vector2)(Vector3)v, eTmp.ScreenRect.center);
+		eTmp.Transform = Overlay.ScaleAroundPivot((Vector3)v, eTmp.ScreenRect.center);
 	}
 	public void RewardHappyTWC(object v)
 	{
@@ -662,7 +662,7 @@ public class OffgameStates
 	public void RewardAchievIconTWU(object v)
 	{
 		UIElement eTmp = rewCurrentAchiev.GetElement("awardIcon");
-		eTmp.Transform = Overlay.ScaleAroundPivot((Vector2)(Vector3)v, eTmp.ScreenRect.center);
+		eTmp.Transform = Overlay.ScaleAroundPivot((Vector3)v, eTmp.ScreenRect.center);
 	}
 	public void RewardAchievIconTWC(object v)
 	{
